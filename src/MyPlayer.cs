@@ -1,7 +1,4 @@
 using BrireZo.DirtTrackin;
-using BrireZo.DirtTrackin.Models.Quests;
-using BrireZo.DirtTrackin.UI;
-using BrireZo.DirtTrackinUI;
 using UnityEngine;
 
 public class MyPlayer : MonoBehaviour {

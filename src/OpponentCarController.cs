@@ -1,7 +1,5 @@
 using UnityEngine;
-using com.ootii.Messages;
 using BrireZo.DirtTrackin;
-using BrireZo.DirtTrackin.UDPSupport;
 
 /// <summary>
 /// Shows a rival car's name plate with its distance from the local driver, and links the car to the

@@ -3,10 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 using BrireZo.DirtTrackin;
-using BrireZo.DirtTrackin.Race;
-using BrireZo.DirtTrackin.UI;
-using BrireZo.DirtTrackinUI;
-using BrireZo.DirtTrackin.Services;
 using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 

@@ -3,7 +3,6 @@ using PlayFab.ClientModels;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using BrireZo.FacebookExtensions;
 
 /// <summary>
 /// Singleton that owns PlayFab sign-in, stat records, career save data and leaderboard calls, and

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using IRacingTools.MultiPlayer;
 using BrireZo.DirtTrackin;
 
 
