@@ -1,0 +1,100 @@
+// Stand-in for UnityEngine's Input (keys, touches and acceleration, all set by the host through Engine).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4,
+    }
+
+    public struct Touch
+    {
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Return = 13,
+        Escape = 27,
+        Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303,
+        LeftShift = 304,
+        RightControl = 305,
+        LeftControl = 306,
+    }
+
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> Down = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> Up = new HashSet<KeyCode>();
+        private static readonly List<KeyValuePair<KeyCode, bool>> Pending = new List<KeyValuePair<KeyCode, bool>>();
+        internal static Touch[] touchList = new Touch[0];
+        internal static Vector3 accelerationValue = new Vector3(0f, 0f, -1f);
+
+        internal static void Queue(KeyCode key, bool down) => Pending.Add(new KeyValuePair<KeyCode, bool>(key, down));
+
+        /// <summary>Applies at most one queued change per key for the new frame.</summary>
+        internal static void BeginFrame()
+        {
+            Down.Clear();
+            Up.Clear();
+            var changed = new HashSet<KeyCode>();
+            for (int i = 0; i < Pending.Count; i++)
+            {
+                KeyValuePair<KeyCode, bool> e = Pending[i];
+                if (!changed.Add(e.Key))
+                {
+                    continue;
+                }
+                Pending.RemoveAt(i--);
+                if (e.Value && Held.Add(e.Key))
+                {
+                    Down.Add(e.Key);
+                }
+                else if (!e.Value && Held.Remove(e.Key))
+                {
+                    Up.Add(e.Key);
+                }
+            }
+        }
+
+        internal static void Clear()
+        {
+            Held.Clear();
+            Down.Clear();
+            Up.Clear();
+            Pending.Clear();
+            touchList = new Touch[0];
+            accelerationValue = new Vector3(0f, 0f, -1f);
+        }
+
+        public static bool GetKey(KeyCode key) => Held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => Up.Contains(key);
+
+        public static Touch[] touches => (Touch[])touchList.Clone();
+        public static int touchCount => touchList.Length;
+        public static Vector3 acceleration => accelerationValue;
+    }
+}
