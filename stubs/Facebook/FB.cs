@@ -1,0 +1,68 @@
+// Stand-in for the Facebook SDK's FB class (plain sign-in: this device's user, no network).
+using System;
+using System.Collections.Generic;
+using Facebook;
+using Facebook.MiniJSON;
+using UnityEngine;
+
+/// <summary>
+/// Facebook session of this device. The user id is the device id; each login gets a fresh access
+/// token. The session lives in memory only. Callbacks run on a later frame, as the SDK's do.
+/// </summary>
+public static class FB
+{
+    public static bool IsInitialized { get; private set; }
+    public static bool IsLoggedIn { get; private set; }
+    public static string UserId { get; private set; } = string.Empty;
+    public static string AccessToken { get; private set; } = string.Empty;
+
+    public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity, string authResponse = null)
+    {
+        IsInitialized = true;
+        Engine.Post(() => onInitComplete());
+    }
+
+    public static void Login(string scope, FacebookDelegate callback)
+    {
+        Engine.Post(() =>
+        {
+            UserId = SystemInfo.deviceUniqueIdentifier;
+            AccessToken = Guid.NewGuid().ToString("N");
+            IsLoggedIn = true;
+            var text = Json.Serialize(new Dictionary<string, object>
+            {
+                { "is_logged_in", true },
+                { "user_id", UserId },
+                { "access_token", AccessToken }
+            });
+            callback(new FBResult(text));
+        });
+    }
+
+    public static void Logout()
+    {
+        IsLoggedIn = false;
+        UserId = string.Empty;
+        AccessToken = string.Empty;
+    }
+}
+
+/// <summary>The answer of an FB call: its text (JSON) and an error, null on success.</summary>
+public class FBResult
+{
+    public FBResult(string text, string error = null)
+    {
+        Text = text;
+        Error = error;
+    }
+
+    public string Text { get; private set; }
+    public string Error { get; private set; }
+}
+
+namespace Facebook
+{
+    public delegate void InitDelegate();
+    public delegate void HideUnityDelegate(bool isGameShown);
+    public delegate void FacebookDelegate(FBResult result);
+}
