@@ -90,16 +90,14 @@ public class PlayerDataManager : MonoBehaviour
 
         Debug.LogWarning(string.Format("PlayerDataManager.OnSuccessLoginWithAndroidDeviceId() - Success logging in to PF with Android Device Id.. New account: {0} {1}.", result.NewlyCreated, result.PlayFabId));
 
-        // A new account has no stored name or data, so the player is asked for a name instead of
-        // loading account info. Existing accounts go through GetAccountInfo, which then loads
-        // player and title data.
+        // A new account has no stored name, so the player is also asked for a name. Every account
+        // goes through GetAccountInfo, which then loads player and title data.
         if (result.NewlyCreated)
         {
             UIController.Instance.EnterNameUIInstance.Show(true, string.IsNullOrEmpty(MyPlayer.Instance.RacerProfileInstance.PlayerUserName));
             Debug.LogWarning(string.Format("PlayerDataManager.OnSuccessLoginWithAndroidDeviceId() - This is a new account"));
         }
-        else
-            GetAccountInfo();
+        GetAccountInfo();
 
         // Only the device-id path connects to Photon here.
         PhotonNetworkManager.Instance.ConnectToPhotonWithAndroidDeviceId();
@@ -146,8 +144,7 @@ public class PlayerDataManager : MonoBehaviour
             UIController.Instance.EnterNameUIInstance.Show(true, string.IsNullOrEmpty(MyPlayer.Instance.RacerProfileInstance.PlayerUserName));
             Debug.LogWarning(string.Format("PlayerDataManager.OnSuccessLoginWithGameCenter() - This is a new account"));
         }
-        else
-            GetAccountInfo();
+        GetAccountInfo();
 
         GetPlayerStatistics();
     }
@@ -170,8 +167,7 @@ public class PlayerDataManager : MonoBehaviour
             UIController.Instance.EnterNameUIInstance.Show(true, string.IsNullOrEmpty(MyPlayer.Instance.RacerProfileInstance.PlayerUserName));
             Debug.LogWarning(string.Format("PlayerDataManager.OnSuccessPlayFabLogin() - This is a new account"));
         }
-        else
-            GetAccountInfo();
+        GetAccountInfo();
 
         GetPlayerStatistics();
     }
