@@ -29,8 +29,7 @@ public class CareerModeManager : MonoBehaviour
 	{
 		get
 		{
-			// Always reports true; the stored field is written but never read here.
-			return true;
+			return _hasCompletedCareerMode;
 		}
 		private set
 		{

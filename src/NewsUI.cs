@@ -13,6 +13,7 @@ public class NewsUI : MonoBehaviour
        
     void Awake()
     {
+        Show(!PlayerPrefs.HasKey(NEWS_KEY));
     }
 
     /// <summary>
