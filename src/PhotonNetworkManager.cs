@@ -221,7 +221,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour {
 
     public void SendSpawnCarsRPC() {
         string[] orderedPlayersToSpawn = RaceHelpers.RandomisePlayerIds(PlayersInRoom);
-        _photonViewInstance.RPC("SpawnCarRPC", PhotonTargets.All, orderedPlayersToSpawn);
+        _photonViewInstance.RPC("SpawnCarRPC", PhotonTargets.All, new object[] { orderedPlayersToSpawn });
     }
 
     public void SendFinishedRaceRPC() {
