@@ -16,6 +16,15 @@ public static class FB
     public static string UserId { get; private set; } = string.Empty;
     public static string AccessToken { get; private set; } = string.Empty;
 
+    static FB()
+    {
+        Engine.Resetting += () =>
+        {
+            IsInitialized = false;
+            Logout();
+        };
+    }
+
     public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity, string authResponse = null)
     {
         IsInitialized = true;

@@ -20,6 +20,11 @@ public static class GoogleIAB
 
     private static readonly Dictionary<string, GooglePurchase> Purchases = new Dictionary<string, GooglePurchase>();
 
+    static GoogleIAB()
+    {
+        Engine.Resetting += Purchases.Clear;
+    }
+
     public static void enableLogging(bool shouldEnable)
     {
     }

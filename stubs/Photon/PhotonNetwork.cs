@@ -42,6 +42,7 @@ public static class PhotonNetwork
     static PhotonNetwork()
     {
         Engine.Tick += Tick;
+        Engine.Resetting += Disconnect;
     }
 
     public static bool connected { get; private set; }

@@ -34,6 +34,11 @@ namespace PlayFab
         private static string _playFabId;
         private static string _sessionStatePath;
 
+        static PlayFabClientAPI()
+        {
+            Engine.Resetting += () => _playFabId = null;
+        }
+
         private static string StatePath
         {
             get { return Path.Combine(Engine.DataFolder, "playfab.json"); }

@@ -48,6 +48,9 @@ namespace UnityEngine
         /// <summary>Raised once at the start of each Step, after posted actions.</summary>
         public static event Action Tick;
 
+        /// <summary>Raised first by Reset: the stand-ins of outside SDKs drop their in-memory session, as a restarted app would.</summary>
+        public static event Action Resetting;
+
         /// <summary>True once the game called Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
@@ -244,6 +247,7 @@ namespace UnityEngine
         /// <summary>Destroys every object, clears posted actions, coroutines and input, time back to 0; registrations stay.</summary>
         public static void Reset()
         {
+            Resetting?.Invoke();
             foreach (GameObject go in Objects.ToArray())
             {
                 if (go.transformRef.parentRef == null)

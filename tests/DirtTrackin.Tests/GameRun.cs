@@ -1,0 +1,153 @@
+// Test harness: starts the game as the host does (GameScenes, BootstrapScene, the frame loop) and drives it by object names.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class GameRun : IDisposable
+{
+    private static bool _registered;
+    private readonly TextWriter _console = Console.Out;
+    private readonly StringWriter _log = new StringWriter();
+
+    /// <summary>Starts the game on a data folder: a new one (a new device) unless one is given.</summary>
+    public GameRun(string dataFolder = null)
+    {
+        DataFolder = dataFolder ?? NewDataFolder();
+        Console.SetOut(_log);
+        Engine.Reset();
+        Engine.DataFolder = DataFolder;
+        if (!_registered)
+        {
+            GameScenes.Register();
+            _registered = true;
+        }
+        Application.LoadLevel(DirtTrackinConstants.BOOTSTRAP_SCENE);
+        Frames(5);
+    }
+
+    public string DataFolder { get; private set; }
+
+    /// <summary>Everything the game logged so far.</summary>
+    public string Log => _log.ToString();
+
+    public static string NewDataFolder()
+    {
+        return Path.Combine(Path.GetTempPath(), "dirttrackin-tests", Guid.NewGuid().ToString("N"));
+    }
+
+    public void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Engine.Step();
+        }
+    }
+
+    /// <summary>Runs frames for the given seconds of game time.</summary>
+    public void Wait(float seconds)
+    {
+        Frames((int)Math.Ceiling(seconds / Engine.FrameDelta));
+    }
+
+    /// <summary>Runs frames until the condition holds; fails after the given seconds of game time.</summary>
+    public void WaitUntil(Func<bool> condition, float seconds, string what)
+    {
+        for (int i = 0; i * Engine.FrameDelta < seconds; i++)
+        {
+            if (condition())
+            {
+                return;
+            }
+            Engine.Step();
+        }
+        Assert.Fail("Timed out waiting for " + what);
+    }
+
+    public GameObject Find(string name)
+    {
+        GameObject found = GameObject.Find(name);
+        Assert.True(found != null, "No active object named " + name);
+        return found;
+    }
+
+    public bool IsShown(string name)
+    {
+        return GameObject.Find(name) != null;
+    }
+
+    public string Text(string name)
+    {
+        return Find(name).GetComponent<Text>().text;
+    }
+
+    public void Click(string name)
+    {
+        Engine.Click(Find(name));
+        Frames(5);
+    }
+
+    public void Type(string name, string text)
+    {
+        Engine.TypeText(Find(name).GetComponent<InputField>(), text);
+        Frames(5);
+    }
+
+    public void Slide(string name, float value)
+    {
+        Engine.SetSlider(Find(name).GetComponent<Slider>(), value);
+        Frames(5);
+    }
+
+    public void Press(string name, float offsetX = 0f)
+    {
+        Engine.PointerDown(Find(name), new Vector2(offsetX, 0f));
+        Frames(1);
+    }
+
+    public void Release(string name)
+    {
+        Engine.PointerUp(Find(name), Vector2.zero);
+        Frames(1);
+    }
+
+    public void Key(KeyCode key)
+    {
+        Engine.PressKey(key);
+        Frames(5);
+    }
+
+    /// <summary>Guest sign-in from the login button, with a name for a new account.</summary>
+    public void SignInAsGuest(string name = "Tester")
+    {
+        Click("GuestLoginButton");
+        Frames(5);
+        if (IsShown("NameInputField"))
+        {
+            Type("NameInputField", name);
+            Click("SetNameButton");
+        }
+        Frames(5);
+    }
+
+    /// <summary>Closes the news popup if it shows.</summary>
+    public void CloseNews()
+    {
+        if (IsShown("NewsCloseButton"))
+        {
+            Click("NewsCloseButton");
+        }
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        Console.SetOut(_console);
+        string[] exceptions = Log.Split('\n').Where(line => line.StartsWith("[exception]", StringComparison.Ordinal)).ToArray();
+        Assert.True(exceptions.Length == 0, "The game threw: " + string.Join("\n", exceptions));
+    }
+}
