@@ -20,9 +20,26 @@ public static class Program
         Application.LoadLevel(DirtTrackinConstants.BOOTSTRAP_SCENE);
         Run(SettleFrames);
 
-        string line;
-        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        // Stdin is read on its own thread; while no command is waiting the game keeps running in
+        // real time, as on a device, so network messages are handled between commands.
+        var lines = new System.Collections.Concurrent.BlockingCollection<string>();
+        new System.Threading.Thread(() =>
         {
+            string read;
+            while ((read = Console.ReadLine()) != null)
+            {
+                lines.Add(read);
+            }
+            lines.CompleteAdding();
+        }) { IsBackground = true }.Start();
+
+        while (!Engine.QuitRequested && !lines.IsCompleted)
+        {
+            if (!lines.TryTake(out string line, (int)(Engine.FrameDelta * 1000)))
+            {
+                Run(1);
+                continue;
+            }
             line = line.Trim();
             if (line.Length == 0)
             {
