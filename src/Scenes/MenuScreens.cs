@@ -250,6 +250,15 @@ internal static class MenuScreens
         CareerModeUI career = Ui<CareerModeUI>(root, "CareerModeUI");
         career.AITextColor = Color.white;
         career.PlayerTextColor = PlayerTextColor;
+        career.SSEasySprite = Icon("StreetStock_Easy");
+        career.SSMidSprite = Icon("StreetStock_Medium");
+        career.SSHardSprite = Icon("StreetStock_Hard");
+        career.ModsEasySprite = Icon("Modified_Easy");
+        career.ModsMidSprite = Icon("Modified_Medium");
+        career.ModsHardSprite = Icon("Modified_Hard");
+        career.LMEasySprite = Icon("LateModel_Easy");
+        career.LMMidSprite = Icon("LateModel_Medium");
+        career.LMHardSprite = Icon("LateModel_Hard");
         career.BgGameObject = Panel(career.transform, "CareerModeBg", false).gameObject;
         Transform bg = career.BgGameObject.transform;
         career.CurrentStageText = Label(bg, "CurrentStageText");
@@ -282,6 +291,12 @@ internal static class MenuScreens
         career.DeleteAllCareerModeProgressButton = ButtonNode(confirm, "DeleteAllCareerModeProgressButton", "Delete");
         career.CancelDeleteAllCareerModeProgressButton = ButtonNode(confirm, "CancelDeleteAllCareerModeProgressButton", "Cancel");
         return career;
+    }
+
+    /// <summary>A placeholder sprite named after what it shows.</summary>
+    private static Sprite Icon(string name)
+    {
+        return Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0f, 0f, 1f, 1f), Vector2.zero);
     }
 
     /// <summary>The store and the locked-track popup; each entry sells one SKU.</summary>
