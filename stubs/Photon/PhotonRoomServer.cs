@@ -67,6 +67,11 @@ public class PhotonRoomServer
             {
                 return;
             }
+            catch (System.InvalidOperationException)
+            {
+                // Stopped before this call: "Not listening".
+                return;
+            }
             tcp.NoDelay = true;
             var client = new Client { Tcp = tcp, Writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true } };
             lock (_lock)

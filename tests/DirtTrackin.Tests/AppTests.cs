@@ -1,0 +1,221 @@
+// The app around the races: update check, back key, pause and resume, news, debug overlay, animated parts.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class AppTests
+{
+    [Fact]
+    public void AppUpdateRequiredShowsWhenTheServersVersionIsNewerAndItsButtonOpensTheStore()
+    {
+        string version = DirtTrackinConstants.VersionNumber;
+        try
+        {
+            DirtTrackinConstants.VersionNumber = "4.2.28";
+            using (var game = new GameRun())
+            {
+                game.SignInAsGuest();
+                game.WaitUntil(() => game.IsShown("AppUpdateRequiredBg"), 2, "the update screen");
+                Assert.False(game.IsShown("HotLapsButton"));
+                game.Click("DownloadButton");
+                Assert.Contains("[open url] market://details?id=com.valvario.dirttrackin", game.Log);
+            }
+        }
+        finally
+        {
+            DirtTrackinConstants.VersionNumber = version;
+        }
+    }
+
+    [Fact]
+    public void AppUpdateRequiredIsNotShownForAnEqualOrNewerLocalVersion()
+    {
+        string version = DirtTrackinConstants.VersionNumber;
+        try
+        {
+            foreach (string local in new[] { "4.2.29", "4.2.30" })
+            {
+                DirtTrackinConstants.VersionNumber = local;
+                using (var game = new GameRun())
+                {
+                    game.SignInAsGuest();
+                    game.WaitUntil(() => game.Log.Contains("CheckVersion() Comparing: 4.2.29 with " + local), 2, "the version check");
+                    game.Frames(5);
+                    Assert.False(game.IsShown("AppUpdateRequiredBg"), local);
+                    Assert.True(game.IsShown("HotLapsButton"), local);
+                }
+            }
+        }
+        finally
+        {
+            DirtTrackinConstants.VersionNumber = version;
+        }
+    }
+
+    [Fact]
+    public void BackGoesToTheMainMenuAndQuitsFromThere()
+    {
+        using (var game = new GameRun())
+        {
+            game.Click("SinglePlayerButton");
+            game.Key(KeyCode.Escape);
+            Assert.Equal(UIController.UIScreen.MainMenu, UIController.Instance.CurrentUIScreen);
+            Assert.True(game.IsShown("HotLapsButton"));
+            Assert.False(Engine.QuitRequested);
+            game.Key(KeyCode.Escape);
+            Assert.True(Engine.QuitRequested);
+        }
+    }
+
+    [Fact]
+    public void BackInTheGarageLeavesTheGarageSceneForTheMainMenu()
+    {
+        using (var game = new GameRun())
+        {
+            game.Click("GarageButton");
+            game.WaitUntil(() => game.IsShown("GarageBackButton"), 1, "the garage");
+            game.Key(KeyCode.Escape);
+            game.Frames(2);
+            Assert.Equal(DirtTrackinConstants.EMPTY_SCENE, Application.loadedLevelName);
+            Assert.False(game.IsShown("GarageBackButton"));
+            Assert.True(game.IsShown("HotLapsButton"));
+            Assert.False(Engine.QuitRequested);
+        }
+    }
+
+    [Fact]
+    public void ResumingAfterAShortPauseSignsInAgainAndStaysOnTheScreen()
+    {
+        using (var game = new GameRun())
+        {
+            game.SignInAsGuest();
+            game.CloseNews();
+            game.Click("HotLapsButton");
+            Engine.Pause(true);
+            game.Frames(1);
+            Engine.Pause(false);
+            game.Wait(2.5f);
+            Assert.Contains("Unpaused and resuming connection as guest", game.Log);
+            Assert.Equal(2, game.Log.Split('\n').Count(line => line.Contains("Success logging in to PF with Android Device Id")));
+            Assert.Equal(UIController.UIScreen.HotLapsScreen, UIController.Instance.CurrentUIScreen);
+            Assert.True(game.IsShown("ChoseRaceAndTrackButton"));
+        }
+    }
+
+    [Fact]
+    public void NewsShowsOncePerDeviceAndCloseHidesIt()
+    {
+        string folder;
+        using (var game = new GameRun())
+        {
+            folder = game.DataFolder;
+            Assert.True(game.IsShown("NewsBg"));
+            game.Click("NewsCloseButton");
+            Assert.False(game.IsShown("NewsBg"));
+        }
+        using (var game = new GameRun(folder))
+        {
+            Assert.False(game.IsShown("NewsBg"));
+        }
+    }
+
+    [Fact]
+    public void DebugOverlayTogglesWithF12AndDeletesThePlayerPrefs()
+    {
+        string folder;
+        using (var game = new GameRun())
+        {
+            folder = game.DataFolder;
+            game.CloseNews();
+            game.Key(KeyCode.F12);
+            Assert.StartsWith("Ping: ", Engine.GuiLabels[0]);
+            Assert.Contains("[button] Delete Player Prefs", Engine.GuiLabels);
+            Assert.DoesNotContain("[button] Hide broken race", Engine.GuiLabels);
+            Engine.ClickGuiButton("Delete Player Prefs");
+            game.Frames(1);
+            game.Key(KeyCode.F12);
+            Assert.DoesNotContain("[button] Delete Player Prefs", Engine.GuiLabels);
+        }
+        using (var game = new GameRun(folder))
+        {
+            Assert.True(game.IsShown("NewsBg"));
+        }
+    }
+
+    [Fact]
+    public void DebugOverlayOpensOnlyForFourFingersHeldWithTwoInTheRightCorners()
+    {
+        var bottomRight = new Touch { position = new Vector2(1250, 20) };
+        var topRight = new Touch { position = new Vector2(1250, 700) };
+        var middle = new Touch { position = new Vector2(600, 300) };
+        var left = new Touch { position = new Vector2(20, 20) };
+        using (var game = new GameRun())
+        {
+            Engine.SetTouches(bottomRight, middle, middle, left);
+            game.Wait(1);
+            Assert.DoesNotContain("[button] Delete Player Prefs", Engine.GuiLabels);
+            Engine.SetTouches(bottomRight, topRight, middle);
+            game.Wait(1);
+            Assert.DoesNotContain("[button] Delete Player Prefs", Engine.GuiLabels);
+            Engine.SetTouches(bottomRight, topRight, middle, left);
+            game.Wait(0.3f);
+            Assert.DoesNotContain("[button] Delete Player Prefs", Engine.GuiLabels);
+            game.Wait(0.2f);
+            Assert.Contains("[button] Delete Player Prefs", Engine.GuiLabels);
+            Engine.SetTouches();
+        }
+    }
+
+    [Fact]
+    public void DebugOverlayInARoomShowsTheRoomAndItsPlayersAndHidesABrokenRace()
+    {
+        using (new RoomServer())
+        using (var game = new GameRun())
+        {
+            game.SignInAsGuest("Speedy");
+            game.CloseNews();
+            RoomServer.Wait(game, () => PhotonNetwork.insideLobby, "the lobby");
+            game.Click("MultiplayerButton");
+            game.Click("CreateQuickRaceButton");
+            game.Click("ChoseRaceAndTrackButton");
+            RoomServer.Wait(game, () => PhotonNetwork.inRoom, "the room");
+            game.Key(KeyCode.F12);
+            string room = PhotonNetwork.room.name;
+            Assert.Contains("I am game host (MC)", Engine.GuiLabels);
+            Assert.Contains("Room: " + room + " 1/8", Engine.GuiLabels);
+            Assert.Contains(Engine.GuiLabels, label => label.StartsWith("Player in room: Speedy-") && label.EndsWith("-" + room));
+            Engine.ClickGuiButton("Hide broken race");
+            game.Frames(1);
+            Assert.False(PhotonNetwork.room.open);
+            Assert.False(PhotonNetwork.room.visible);
+        }
+    }
+
+    [Fact]
+    public void ConnectionScreenAnimatesItsWaitBarReadyButtonAndMessageWhileWaitingForARoom()
+    {
+        using (var game = new GameRun())
+        {
+            game.Click("MultiplayerButton");
+            game.Click("CreateQuickRaceButton");
+            game.Click("ChoseRaceAndTrackButton");
+            Assert.True(game.IsShown("PleaseWait"));
+            Scrollbar bar = game.Find("PleaseWaitScrollbar").GetComponent<Scrollbar>();
+            Image ready = game.Find("StartRaceButton").GetComponent<Image>();
+            Text message = UIController.Instance.MultiplayerUIInstance.RaceConnectionPanelUI.CreatingRaceMessageText;
+            string typed = message.text;
+            float start = bar.value;
+
+            game.Wait(0.5f);
+            Assert.InRange(bar.value - start, 0.3f, 0.5f);
+            Assert.InRange(ready.color.a, 0.2f, 0.8f);
+            Assert.StartsWith(typed, message.text);
+            Assert.NotEqual(typed, message.text);
+            game.WaitUntil(() => bar.value < start, 2, "the wait bar to start over");
+            game.WaitUntil(() => ready.color.a > 0.9f, 2, "the ready button to fade in again");
+            game.Wait(2);
+            Assert.Equal("Please hold - loading FLOODPLAINS SPEEDWAY...", message.text);
+        }
+    }
+}

@@ -1,0 +1,186 @@
+// Sign-in (guest, Facebook), the player's name and its rules.
+using System;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class SignInTests
+{
+    [Fact]
+    public void GuestSignInAsksANewPlayerForANameConnectsAndResumesByItselfOnRestart()
+    {
+        string folder;
+        using (var game = new GameRun())
+        {
+            folder = game.DataFolder;
+            game.WaitUntil(() => game.IsShown("NameInputField"), 2, "the name popup of the Facebook sign-in");
+            game.Type("NameInputField", "Speedy");
+            game.Click("SetNameButton");
+            game.Click("GuestLoginButton");
+            Assert.False(game.IsShown("GuestLoginButton"));
+            game.WaitUntil(() => game.IsShown("NameInputField"), 2, "the name popup of the new guest account");
+            game.Type("NameInputField", "Speedy2");
+            game.Click("SetNameButton");
+            Assert.False(game.IsShown("NameInputField"));
+            Assert.Equal(DirtTrackinConstants.LastLoggedInMode.Guest, MyPlayer.Instance.RacerProfileInstance.LastLoggedInModeType);
+            RoomServer.Wait(game, () => RoomServer.TriedToConnect(game), "a connection attempt");
+        }
+        using (var game = new GameRun(folder))
+        {
+            game.WaitUntil(() => game.Log.Contains("Android Device Id.. New account: False"), 2, "the automatic guest sign-in");
+            RoomServer.Wait(game, () => RoomServer.TriedToConnect(game), "a connection attempt");
+            Assert.False(FB.IsLoggedIn);
+            Assert.False(game.IsShown("NameInputField"));
+            Assert.Equal("Speedy2", game.Text("PlayerUsernameText"));
+        }
+    }
+
+    [Fact]
+    public void FacebookIsTheDefaultSignInAtFirstStartAndConnectsAsTheFacebookUser()
+    {
+        using (var game = new GameRun())
+        {
+            game.WaitUntil(() => FB.IsLoggedIn && game.IsShown("NameInputField"), 2, "the Facebook sign-in and the name popup");
+            RoomServer.Wait(game, () => RoomServer.TriedToConnect(game), "a connection attempt");
+            Assert.Equal(CustomAuthenticationType.Facebook, PhotonNetwork.AuthValues.AuthType);
+            Assert.Equal(FB.UserId, PhotonNetwork.AuthValues.UserId);
+            Assert.Equal(DirtTrackinConstants.LastLoggedInMode.Facebook, MyPlayer.Instance.RacerProfileInstance.LastLoggedInModeType);
+            Assert.False(game.IsShown("GuestLoginButton"));
+        }
+    }
+
+    [Fact]
+    public void SettingsSignOutOfFacebookDisconnectsAndSignInConnectsAgain()
+    {
+        using (new RoomServer())
+        using (var game = new GameRun())
+        {
+            game.WaitUntil(() => game.IsShown("NameInputField"), 2, "the name popup");
+            game.Type("NameInputField", "Speedy");
+            game.Click("SetNameButton");
+            game.CloseNews();
+            RoomServer.Wait(game, () => PhotonNetwork.connected, "the connection");
+            game.Click("HotLapsButton");
+            game.Click("SettingsButton");
+            Assert.False(game.IsShown("FacebookSignInButton"));
+
+            game.Click("FacebookSignOutButton");
+            Assert.False(FB.IsLoggedIn);
+            RoomServer.Wait(game, () => !PhotonNetwork.connected, "the disconnection");
+            RoomServer.Run(game, 6);
+            Assert.False(PhotonNetwork.connected);
+            Assert.False(game.IsShown("FacebookSignOutButton"));
+
+            game.Click("FacebookSignInButton");
+            RoomServer.Wait(game, () => FB.IsLoggedIn && PhotonNetwork.connected, "the new connection");
+        }
+    }
+
+    [Fact]
+    public void NameChangedInSettingsIsKeptInPrefsAndOnTheBackend()
+    {
+        string folder;
+        using (var game = new GameRun())
+        {
+            folder = game.DataFolder;
+            game.SignInAsGuest("Speedy");
+            game.CloseNews();
+            game.Click("HotLapsButton");
+            game.Click("SettingsButton");
+            game.Click("ChangeNameButton");
+            Assert.Equal("Speedy", game.Find("NameInputField").GetComponent<InputField>().text);
+            Assert.True(game.Find("CloseUIButton").GetComponent<Button>().interactable);
+            game.Type("NameInputField", "Racer99");
+            game.Click("SetNameTextButton");
+            game.Frames(5);
+            Assert.Equal("Racer99", game.Text("PlayerNameText"));
+        }
+        using (var game = new GameRun(folder))
+        {
+            Assert.Equal("Racer99", game.Text("PlayerUsernameText"));
+            Engine.PressKey(KeyCode.F12);
+            game.Frames(2);
+            Engine.ClickGuiButton("Delete Player Prefs");
+            game.Frames(2);
+        }
+        using (var game = new GameRun(folder))
+        {
+            Assert.Equal(string.Empty, MyPlayer.Instance.RacerProfileInstance.PlayerUserName);
+            game.Click("GuestLoginButton");
+            game.WaitUntil(() => MyPlayer.Instance.RacerProfileInstance.PlayerUserName == "Racer99", 2, "the name from the backend");
+        }
+    }
+
+    [Fact]
+    public void NamePopupAcceptsOnlyFourToFifteenCharactersWithoutOffensiveWords()
+    {
+        using (var game = new GameRun())
+        {
+            game.WaitUntil(() => game.IsShown("NameInputField"), 2, "the name popup");
+            foreach (var (name, valid) in new[]
+            {
+                ("abc", false), ("abcd", true), ("abcdefghijklmno", true), ("abcdefghijklmnop", false), ("Bollocks1", false)
+            })
+            {
+                game.Type("NameInputField", name);
+                Assert.True(valid == game.Find("SetNameButton").GetComponent<Button>().interactable, name);
+                Assert.True(valid == game.Find("SetNameTextButton").GetComponent<Button>().interactable, name);
+            }
+        }
+    }
+}
+
+/// <summary>
+/// A room server on a free port (PHOTON_PORT points the game at it until disposed), and waits that let
+/// network replies arrive in real time.
+/// </summary>
+internal sealed class RoomServer : IDisposable
+{
+    private readonly PhotonRoomServer _server = new PhotonRoomServer(0);
+    private readonly string _oldPort = Environment.GetEnvironmentVariable("PHOTON_PORT");
+    private readonly string _oldHost = Environment.GetEnvironmentVariable("PHOTON_HOST");
+
+    public RoomServer()
+    {
+        _server.Start();
+        Environment.SetEnvironmentVariable("PHOTON_PORT", _server.Port.ToString());
+        Environment.SetEnvironmentVariable("PHOTON_HOST", "127.0.0.1");
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("PHOTON_PORT", _oldPort);
+        Environment.SetEnvironmentVariable("PHOTON_HOST", _oldHost);
+        _server.Stop();
+    }
+
+    /// <summary>With no server the attempt ends in the stand-in's "connect failed" warning.</summary>
+    public static bool TriedToConnect(GameRun game)
+    {
+        return PhotonNetwork.connected || game.Log.Contains("Photon: connect to");
+    }
+
+    /// <summary>Runs frames a millisecond apart until the condition holds; fails after 15 real seconds.</summary>
+    public static void Wait(GameRun game, Func<bool> condition, string what)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < 15, "Timed out waiting for " + what);
+            game.Frames(1);
+            Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>Runs frames a millisecond apart for the seconds of game time given.</summary>
+    public static void Run(GameRun game, float seconds)
+    {
+        for (float t = 0; t < seconds; t += Engine.FrameDelta)
+        {
+            game.Frames(1);
+            Thread.Sleep(1);
+        }
+    }
+}
