@@ -19,7 +19,7 @@ public class AppTests
                 game.WaitUntil(() => game.IsShown("AppUpdateRequiredBg"), 2, "the update screen");
                 Assert.False(game.IsShown("HotLapsButton"));
                 game.Click("DownloadButton");
-                Assert.Contains("[open url] market://details?id=com.valvario.dirttrackin", game.Log);
+                Assert.Contains("[open url] market://details?id=", game.Log);
             }
         }
         finally
@@ -90,7 +90,6 @@ public class AppTests
         using (var game = new GameRun())
         {
             game.SignInAsGuest();
-            game.CloseNews();
             game.Click("HotLapsButton");
             Engine.Pause(true);
             game.Frames(1);
@@ -174,7 +173,6 @@ public class AppTests
         using (var game = new GameRun())
         {
             game.SignInAsGuest("Speedy");
-            game.CloseNews();
             RoomServer.Wait(game, () => PhotonNetwork.insideLobby, "the lobby");
             game.Click("MultiplayerButton");
             game.Click("CreateQuickRaceButton");

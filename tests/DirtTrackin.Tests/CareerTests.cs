@@ -11,7 +11,7 @@ public class CareerTests
     public void CareerRaceAddsPointsThatSurviveARestartUntilTheCareerIsRestarted()
     {
         string folder;
-        using (var game = SignedInRun.Start())
+        using (var game = GameRun.StartSignedIn("Speedy"))
         {
             folder = game.DataFolder;
             game.Click("CareerModeButton");
@@ -35,7 +35,7 @@ public class CareerTests
                 Standings(game));
         }
 
-        using (var game = SignedInRun.Restart(folder))
+        using (var game = GameRun.Restart(folder))
         {
             game.Click("CareerModeButton");
             Assert.Equal("2/20", game.Text("CurrentWeekText"));
@@ -48,7 +48,7 @@ public class CareerTests
             Assert.StartsWith("You 0, Alden Brooks 0", Standings(game));
         }
 
-        using (var game = SignedInRun.Restart(folder))
+        using (var game = GameRun.Restart(folder))
         {
             game.Click("CareerModeButton");
             Assert.Equal("1/20", game.Text("CurrentWeekText"));
@@ -61,7 +61,7 @@ public class CareerTests
     {
         string folder;
         var series = new List<string>();
-        using (var game = SignedInRun.Start())
+        using (var game = GameRun.StartSignedIn("Speedy"))
         {
             folder = game.DataFolder;
             for (int s = 0; s < 9; s++)
@@ -93,7 +93,7 @@ public class CareerTests
             Assert.True(CareerModeManager.Instance.HasCompletedCareerMode);
         }
 
-        using (var game = SignedInRun.Restart(folder))
+        using (var game = GameRun.Restart(folder))
         {
             Assert.True(CareerModeManager.Instance.HasCompletedCareerMode);
         }
@@ -102,7 +102,7 @@ public class CareerTests
     [Fact]
     public void SecondPlaceAfterTwentyRacesRestartsTheSameSeries()
     {
-        using (var game = SignedInRun.Start())
+        using (var game = GameRun.StartSignedIn("Speedy"))
         {
             for (int race = 0; race < 19; race++)
             {
@@ -127,7 +127,7 @@ public class CareerTests
     [Fact]
     public void CareerTracksCycleEveryTenRaces()
     {
-        using (var game = SignedInRun.Start())
+        using (var game = GameRun.StartSignedIn("Speedy"))
         {
             var tracks = new List<RaceTrack>();
             for (int race = 0; race < 20; race++)
@@ -161,29 +161,5 @@ public class CareerTests
     private static UnityEngine.UI.Image Image(string name)
     {
         return GameObject.Find(name).GetComponent<UnityEngine.UI.Image>();
-    }
-}
-
-/// <summary>A game signed in as a guest (or resumed on a data folder) with its career data loaded.</summary>
-internal static class SignedInRun
-{
-    public static GameRun Start()
-    {
-        var game = new GameRun();
-        game.SignInAsGuest("Speedy");
-        game.CloseNews();
-        return Loaded(game);
-    }
-
-    public static GameRun Restart(string folder)
-    {
-        return Loaded(new GameRun(folder));
-    }
-
-    private static GameRun Loaded(GameRun game)
-    {
-        game.WaitUntil(() => CareerModeManager.Instance.CareerStagesDataInstance != null && CareerModeManager.Instance.SeriesNames != null, 10, "the career data");
-        game.CloseNews();
-        return game;
     }
 }

@@ -121,7 +121,23 @@ public sealed class GameRun : IDisposable
         Frames(5);
     }
 
-    /// <summary>Guest sign-in from the login button, with a name for a new account.</summary>
+    /// <summary>A new device signed in as a guest, with its data loaded.</summary>
+    public static GameRun StartSignedIn(string name = "Tester")
+    {
+        var game = new GameRun();
+        game.SignInAsGuest(name);
+        return game;
+    }
+
+    /// <summary>A restart on the same device, once the automatic sign-in has loaded the player's data.</summary>
+    public static GameRun Restart(string dataFolder)
+    {
+        var game = new GameRun(dataFolder);
+        game.WaitForPlayerData();
+        return game;
+    }
+
+    /// <summary>Guest sign-in from the login button, with a name for a new account; then as WaitForPlayerData.</summary>
     public void SignInAsGuest(string name = "Tester")
     {
         Click("GuestLoginButton");
@@ -131,7 +147,14 @@ public sealed class GameRun : IDisposable
             Type("NameInputField", name);
             Click("SetNameButton");
         }
-        Frames(5);
+        WaitForPlayerData();
+    }
+
+    /// <summary>Waits until the player's career and title data have loaded, then closes the news.</summary>
+    public void WaitForPlayerData()
+    {
+        WaitUntil(() => CareerModeManager.Instance.CareerStagesDataInstance != null && CareerModeManager.Instance.SeriesNames != null, 10, "the player's data");
+        CloseNews();
     }
 
     /// <summary>Closes the news popup if it shows.</summary>

@@ -10,7 +10,7 @@ public class GarageTests
     public void GarageChoicesAreSavedToTheProfileAndSpecialSkinsUnlockWithACompletedCareer()
     {
         string folder;
-        using (var game = SignedInRun.Start())
+        using (var game = GameRun.StartSignedIn("Speedy"))
         {
             folder = game.DataFolder;
             game.Click("GarageButton");
@@ -58,7 +58,7 @@ public class GarageTests
             game.Frames(5);
         }
 
-        using (var game = SignedInRun.Restart(folder))
+        using (var game = GameRun.Restart(folder))
         {
             RacerProfile profile = MyPlayer.Instance.RacerProfileInstance;
             Assert.Equal((1, 7, 19), (profile.LateModelMaterialIndex, profile.StreetStockMaterialIndex, profile.ModifiedsMaterialIndex));

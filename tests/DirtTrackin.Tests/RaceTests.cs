@@ -15,7 +15,7 @@ public class RaceTests
         using (var game = new GameRun())
         {
             folder = game.DataFolder;
-            RaceSteps.SignIn(game, "Speedy");
+            game.SignInAsGuest("Speedy");
             game.Click("HotLapsButton");
             RaceSteps.RaceToTheEnd(game);
 
@@ -43,7 +43,7 @@ public class RaceTests
     {
         using (var game = new GameRun())
         {
-            RaceSteps.SignIn(game);
+            game.SignInAsGuest();
             game.Click("SinglePlayerButton");
             game.Slide("DifficultySlider", 0);
             Assert.Equal("AI: <color=#13FE00>Easy</color>", game.Text("DifficultyText"));
@@ -68,7 +68,7 @@ public class RaceTests
     {
         using (var game = new GameRun())
         {
-            RaceSteps.SignIn(game, "Speedy");
+            game.SignInAsGuest("Speedy");
             game.Click("HotLapsButton");
             RaceSteps.RaceToTheEnd(game);
             game.Click("HomeButton");
@@ -95,7 +95,7 @@ public class RaceTests
     {
         using (var game = new GameRun())
         {
-            RaceSteps.SignIn(game);
+            game.SignInAsGuest();
             game.Click("HotLapsButton");
             game.Click("ChoseRaceAndTrackButton");
             game.WaitUntil(() => game.IsShown("InRaceBg/LapsText"), 5, "the race");
@@ -149,7 +149,7 @@ public class RaceTests
     {
         using (var game = new GameRun())
         {
-            RaceSteps.SignIn(game);
+            game.SignInAsGuest();
             game.Click("SinglePlayerButton");
             IRDSLevelLoadVariables race = ApplicationManager.Instance.IrdsLevelLoadVariablesInstance;
 
@@ -179,7 +179,7 @@ public class RaceTests
     {
         using (var game = new GameRun())
         {
-            RaceSteps.SignIn(game);
+            game.SignInAsGuest();
             game.Click("HotLapsButton");
             game.Click("TheClip");
             Assert.True(game.IsShown("StorePopup"));
@@ -198,7 +198,7 @@ public class RaceTests
     {
         using (var game = new GameRun())
         {
-            RaceSteps.SignIn(game);
+            game.SignInAsGuest();
             game.Click("HotLapsButton");
             RaceSteps.StartRace(game);
             var car = Player.Instance.GetComponent<CarControl>();
@@ -234,7 +234,7 @@ public class RaceTests
     {
         using (var game = new GameRun())
         {
-            RaceSteps.SignIn(game);
+            game.SignInAsGuest();
             PlayerDataManager data = PlayerDataManager.Instance;
             Assert.Equal(-1f, data.GetRecordForTrackAndCar());
             Assert.True(data.UpdateLocalScore(30f));
@@ -261,13 +261,6 @@ public class RaceTests
 /// <summary>Steps shared by the race and settings tests.</summary>
 internal static class RaceSteps
 {
-    public static void SignIn(GameRun game, string name = "Tester")
-    {
-        game.SignInAsGuest(name);
-        game.CloseNews();
-        game.Wait(1);
-    }
-
     /// <summary>From the race-setup screen: starts the race and waits for the green flag.</summary>
     public static void StartRace(GameRun game)
     {

@@ -1,4 +1,4 @@
-// Online tests' helpers: a room server in this process, player 1 the in-process game, player 2 the example host in a child process.
+// Online tests' helpers: a room server in this process (RoomServer), player 1 the in-process game, player 2 the example host in a child process.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -103,21 +103,16 @@ public sealed class SecondPlayer : IDisposable
 /// </summary>
 public sealed class Online : IDisposable
 {
-    private readonly PhotonRoomServer _server = new PhotonRoomServer(0);
-    private readonly string _oldPort = Environment.GetEnvironmentVariable("PHOTON_PORT");
-    private readonly string _oldHost = Environment.GetEnvironmentVariable("PHOTON_HOST");
+    private RoomServer _server;
 
     public Online(string name1, string name2)
     {
         try
         {
-            _server.Start();
-            Environment.SetEnvironmentVariable("PHOTON_PORT", _server.Port.ToString());
-            Environment.SetEnvironmentVariable("PHOTON_HOST", "127.0.0.1");
+            _server = new RoomServer();
             Other = new SecondPlayer(_server.Port);
             Game = new GameRun();
             Game.SignInAsGuest(name1);
-            Game.CloseNews();
             Other.Do("click GuestLoginButton");
             Until(() => Other.Screen().Contains("[input] NameInputField"), "player 2's name popup");
             Other.Do("type NameInputField " + name2);
@@ -189,9 +184,62 @@ public sealed class Online : IDisposable
         }
         finally
         {
-            _server.Stop();
-            Environment.SetEnvironmentVariable("PHOTON_PORT", _oldPort);
-            Environment.SetEnvironmentVariable("PHOTON_HOST", _oldHost);
+            _server?.Dispose();
+        }
+    }
+}
+
+/// <summary>
+/// A room server on a free port (PHOTON_PORT points the game at it until disposed), and waits that let
+/// network replies arrive in real time.
+/// </summary>
+internal sealed class RoomServer : IDisposable
+{
+    private readonly PhotonRoomServer _server = new PhotonRoomServer(0);
+    private readonly string _oldPort = Environment.GetEnvironmentVariable("PHOTON_PORT");
+    private readonly string _oldHost = Environment.GetEnvironmentVariable("PHOTON_HOST");
+
+    public RoomServer()
+    {
+        _server.Start();
+        Environment.SetEnvironmentVariable("PHOTON_PORT", _server.Port.ToString());
+        Environment.SetEnvironmentVariable("PHOTON_HOST", "127.0.0.1");
+    }
+
+    public int Port => _server.Port;
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("PHOTON_PORT", _oldPort);
+        Environment.SetEnvironmentVariable("PHOTON_HOST", _oldHost);
+        _server.Stop();
+    }
+
+    /// <summary>With no server the attempt ends in the stand-in's "connect failed" warning.</summary>
+    public static bool TriedToConnect(GameRun game)
+    {
+        return PhotonNetwork.connected || game.Log.Contains("Photon: connect to");
+    }
+
+    /// <summary>Runs frames a millisecond apart until the condition holds; fails after 15 real seconds.</summary>
+    public static void Wait(GameRun game, Func<bool> condition, string what)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < 15, "Timed out waiting for " + what);
+            game.Frames(1);
+            Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>Runs frames a millisecond apart for the seconds of game time given.</summary>
+    public static void Run(GameRun game, float seconds)
+    {
+        for (float t = 0; t < seconds; t += Engine.FrameDelta)
+        {
+            game.Frames(1);
+            Thread.Sleep(1);
         }
     }
 }

@@ -13,7 +13,7 @@ public class SettingsTests
         using (var game = new GameRun())
         {
             folder = game.DataFolder;
-            RaceSteps.SignIn(game);
+            game.SignInAsGuest();
             game.Click("HotLapsButton");
             game.Click("SettingsButton");
             Assert.True(game.IsShown("SettingsPanel"));
@@ -82,7 +82,7 @@ public class SettingsTests
     {
         using (var game = new GameRun())
         {
-            RaceSteps.SignIn(game);
+            game.SignInAsGuest();
             game.Click("HotLapsButton");
             game.Click("SettingsButton");
             game.Slide("SteeringDirectionSensitivitySlider", 1.5f);

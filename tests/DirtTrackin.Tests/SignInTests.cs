@@ -1,7 +1,5 @@
 // Sign-in (guest, Facebook), the player's name and its rules.
 using System;
-using System.Diagnostics;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -86,7 +84,6 @@ public class SignInTests
         {
             folder = game.DataFolder;
             game.SignInAsGuest("Speedy");
-            game.CloseNews();
             game.Click("HotLapsButton");
             game.Click("SettingsButton");
             game.Click("ChangeNameButton");
@@ -128,59 +125,6 @@ public class SignInTests
                 Assert.True(valid == game.Find("SetNameButton").GetComponent<Button>().interactable, name);
                 Assert.True(valid == game.Find("SetNameTextButton").GetComponent<Button>().interactable, name);
             }
-        }
-    }
-}
-
-/// <summary>
-/// A room server on a free port (PHOTON_PORT points the game at it until disposed), and waits that let
-/// network replies arrive in real time.
-/// </summary>
-internal sealed class RoomServer : IDisposable
-{
-    private readonly PhotonRoomServer _server = new PhotonRoomServer(0);
-    private readonly string _oldPort = Environment.GetEnvironmentVariable("PHOTON_PORT");
-    private readonly string _oldHost = Environment.GetEnvironmentVariable("PHOTON_HOST");
-
-    public RoomServer()
-    {
-        _server.Start();
-        Environment.SetEnvironmentVariable("PHOTON_PORT", _server.Port.ToString());
-        Environment.SetEnvironmentVariable("PHOTON_HOST", "127.0.0.1");
-    }
-
-    public void Dispose()
-    {
-        Environment.SetEnvironmentVariable("PHOTON_PORT", _oldPort);
-        Environment.SetEnvironmentVariable("PHOTON_HOST", _oldHost);
-        _server.Stop();
-    }
-
-    /// <summary>With no server the attempt ends in the stand-in's "connect failed" warning.</summary>
-    public static bool TriedToConnect(GameRun game)
-    {
-        return PhotonNetwork.connected || game.Log.Contains("Photon: connect to");
-    }
-
-    /// <summary>Runs frames a millisecond apart until the condition holds; fails after 15 real seconds.</summary>
-    public static void Wait(GameRun game, Func<bool> condition, string what)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!condition())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < 15, "Timed out waiting for " + what);
-            game.Frames(1);
-            Thread.Sleep(1);
-        }
-    }
-
-    /// <summary>Runs frames a millisecond apart for the seconds of game time given.</summary>
-    public static void Run(GameRun game, float seconds)
-    {
-        for (float t = 0; t < seconds; t += Engine.FrameDelta)
-        {
-            game.Frames(1);
-            Thread.Sleep(1);
         }
     }
 }

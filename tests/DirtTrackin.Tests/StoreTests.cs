@@ -15,7 +15,7 @@ public class StoreTests
     [Fact]
     public void StoreShowsPricesAndAnUnpaidPurchaseLeavesTheTrackLockedBehindThePopup()
     {
-        using (var game = SignedInRun.Start())
+        using (var game = GameRun.StartSignedIn("Speedy"))
         {
             game.Click("StoreButton");
             game.Wait(1);
@@ -45,7 +45,7 @@ public class StoreTests
     public void ABoughtTrackIsOwnedAndStaysUnlockedAfterARestart()
     {
         string folder;
-        using (var game = SignedInRun.Start())
+        using (var game = GameRun.StartSignedIn("Speedy"))
         {
             folder = game.DataFolder;
             GoogleIAB.RecordPurchaseForTest("sniperspeedway");
@@ -55,7 +55,7 @@ public class StoreTests
             Assert.Equal(new[] { "$0.99", "Owned", "$0.99", "$0.99", "$2.99" }, Prices(game));
         }
 
-        using (var game = SignedInRun.Restart(folder))
+        using (var game = GameRun.Restart(folder))
         {
             game.Click("HotLapsButton");
             Assert.False(game.IsShown("SniperSpeedway/LockImage"));
@@ -70,7 +70,7 @@ public class StoreTests
     [Fact]
     public void OnlyTheFourPaidTracksAreLockedAndTheTrackPackUnlocksThemAll()
     {
-        using (var game = SignedInRun.Start())
+        using (var game = GameRun.StartSignedIn("Speedy"))
         {
             RaceTrack[] paid = { RaceTrack.TheClip, RaceTrack.SniperSpeedway, RaceTrack.CushionPushinRaceway, RaceTrack.SlideJobCity };
             RaceTrack[] tracks = Enum.GetValues<RaceTrack>();
