@@ -1,13 +1,15 @@
 // Stand-in for the Facebook SDK's FB class (plain sign-in: this device's user, no network).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Facebook;
 using Facebook.MiniJSON;
 using UnityEngine;
 
 /// <summary>
 /// Facebook session of this device. The user id is the device id; each login gets a fresh access
-/// token. The session lives in memory only. Callbacks run on a later frame, as the SDK's do.
+/// token. The token is kept in the data folder until logout, so Init finds the session again, as the
+/// SDK does on a device. Callbacks run on a later frame, as the SDK's do.
 /// </summary>
 public static class FB
 {
@@ -21,13 +23,22 @@ public static class FB
         Engine.Resetting += () =>
         {
             IsInitialized = false;
-            Logout();
+            Forget();
         };
+    }
+
+    private static string SessionPath
+    {
+        get { return Path.Combine(Engine.DataFolder, "facebook-session.txt"); }
     }
 
     public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity, string authResponse = null)
     {
         IsInitialized = true;
+        if (File.Exists(SessionPath))
+        {
+            SignIn(File.ReadAllText(SessionPath));
+        }
         Engine.Post(() => onInitComplete());
     }
 
@@ -35,9 +46,8 @@ public static class FB
     {
         Engine.Post(() =>
         {
-            UserId = SystemInfo.deviceUniqueIdentifier;
-            AccessToken = Guid.NewGuid().ToString("N");
-            IsLoggedIn = true;
+            SignIn(Guid.NewGuid().ToString("N"));
+            File.WriteAllText(SessionPath, AccessToken);
             var text = Json.Serialize(new Dictionary<string, object>
             {
                 { "is_logged_in", true },
@@ -49,6 +59,19 @@ public static class FB
     }
 
     public static void Logout()
+    {
+        Forget();
+        File.Delete(SessionPath);
+    }
+
+    private static void SignIn(string accessToken)
+    {
+        UserId = SystemInfo.deviceUniqueIdentifier;
+        AccessToken = accessToken;
+        IsLoggedIn = true;
+    }
+
+    private static void Forget()
     {
         IsLoggedIn = false;
         UserId = string.Empty;

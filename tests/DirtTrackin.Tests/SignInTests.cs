@@ -83,7 +83,10 @@ public class SignInTests
         using (var game = new GameRun())
         {
             folder = game.DataFolder;
-            game.SignInAsGuest("Speedy");
+            game.WaitUntil(() => game.IsShown("NameInputField"), 2, "the name popup of the Facebook sign-in");
+            game.Type("NameInputField", "Speedy");
+            game.Click("SetNameButton");
+            game.WaitForPlayerData();
             game.Click("HotLapsButton");
             game.Click("SettingsButton");
             game.Click("ChangeNameButton");
@@ -97,6 +100,8 @@ public class SignInTests
         using (var game = new GameRun(folder))
         {
             Assert.Equal("Racer99", game.Text("PlayerUsernameText"));
+            game.WaitUntil(() => FB.IsLoggedIn, 2, "the resumed Facebook session");
+            Assert.False(game.IsShown("NameInputField"));
             Engine.PressKey(KeyCode.F12);
             game.Frames(2);
             Engine.ClickGuiButton("Delete Player Prefs");
@@ -104,8 +109,7 @@ public class SignInTests
         }
         using (var game = new GameRun(folder))
         {
-            Assert.Equal(string.Empty, MyPlayer.Instance.RacerProfileInstance.PlayerUserName);
-            game.Click("GuestLoginButton");
+            Assert.Contains("LoadDataFromPrefs() - Name:  - ", game.Log);
             game.WaitUntil(() => MyPlayer.Instance.RacerProfileInstance.PlayerUserName == "Racer99", 2, "the name from the backend");
         }
     }
