@@ -54,7 +54,6 @@ namespace TMPro
         }
 
         /// <summary>The material the text renders with: the font asset's.</summary>
-        public Material fontSharedMaterial => m_sharedMaterial;
 
         /// <summary>Takes up the current font asset's material after a font change.</summary>
         public void UpdateFontAsset()

@@ -41,7 +41,6 @@ namespace UnityEngine
 
         public Texture GetTexture(string propertyName) => _textures.TryGetValue(propertyName, out Texture t) ? t : null;
         public void SetTexture(string propertyName, Texture texture) => _textures[propertyName] = texture;
-        public Color GetColor(string propertyName) => _colors.TryGetValue(propertyName, out Color c) ? c : Color.white;
         public void SetColor(string propertyName, Color color) => _colors[propertyName] = color;
     }
 

@@ -687,7 +687,6 @@ namespace UnityEngine
         }
 
         /// <summary>Key goes down (or up) in the next frame and stays so.</summary>
-        public static void SetKey(KeyCode key, bool down) => Input.Queue(key, down);
 
         /// <summary>The touches Input reports from the next frame on, until set again.</summary>
         public static void SetTouches(params Touch[] touches) => Input.touchList = (Touch[])touches.Clone();

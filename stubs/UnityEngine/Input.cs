@@ -89,7 +89,6 @@ namespace UnityEngine
             accelerationValue = new Vector3(0f, 0f, -1f);
         }
 
-        public static bool GetKey(KeyCode key) => Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => Up.Contains(key);
 

@@ -20,8 +20,6 @@ namespace UnityEngine
             set => _name = value ?? "";
         }
 
-        public int GetInstanceID() => _id;
-
         public static bool operator ==(Object a, Object b)
         {
             if (ReferenceEquals(a, b))
@@ -55,8 +53,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) => Engine.DestroyLater(obj, 0f);
 
         public static void Destroy(Object obj, float t) => Engine.DestroyLater(obj, t);
-
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -138,8 +134,6 @@ namespace UnityEngine
         public Transform transform => transformRef;
 
         public GameObject gameObject => this;
-
-        public bool activeSelf => activeSelfFlag;
 
         /// <summary>Active by its own flag and every parent's (whether in a scene or a prefab template).</summary>
         internal bool ActiveChain

@@ -187,8 +187,6 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, s => s.Strings[key] = value ?? "");
 
-        public static void DeleteKey(string key) => Set(key, s => { });
-
         public static void DeleteAll()
         {
             lock (Lock)
@@ -255,8 +253,6 @@ namespace UnityEngine
 
         internal static void Forget() => _id = null;
 
-        public static string deviceModel => "PC";
-        public static string deviceName => Environment.MachineName;
     }
 
     public static class Resources
@@ -266,7 +262,6 @@ namespace UnityEngine
         private static string Folder => Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-
 
         /// <summary>
         /// A registered prefab (GameObject or a component of its root), or a Texture/Sprite from
@@ -359,23 +354,10 @@ namespace UnityEngine
 
     public static class Physics
     {
-        private static readonly HashSet<(int, int)> Ignored = new HashSet<(int, int)>();
-
+        /// <summary>No physics solver here: cars do not collide, so there is nothing to switch.</summary>
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
         {
-            var pair = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
-            if (ignore)
-            {
-                Ignored.Add(pair);
-            }
-            else
-            {
-                Ignored.Remove(pair);
-            }
         }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) =>
-            Ignored.Contains((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
     }
 
     public static class LayerMask

@@ -23,12 +23,6 @@ namespace UnityEngine
             set => _localPosition = value;
         }
 
-        public Quaternion localRotation
-        {
-            get => _localRotation;
-            set => _localRotation = value;
-        }
-
         public Vector3 localScale
         {
             get => _localScale;
@@ -128,8 +122,6 @@ namespace UnityEngine
             return false;
         }
 
-        public int childCount => children.Count;
-
         public Transform GetChild(int index) => children[index];
 
         /// <summary>A direct child by name, or a path "child/grandchild" (inactive children too).</summary>
@@ -183,9 +175,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 anchoredPosition;
-        public Vector2 sizeDelta = new Vector2(100f, 100f);
-
         internal RectTransform()
         {
         }
