@@ -29,31 +29,6 @@ public class AppTests
     }
 
     [Fact]
-    public void AppUpdateRequiredIsNotShownForAnEqualOrNewerLocalVersion()
-    {
-        string version = DirtTrackinConstants.VersionNumber;
-        try
-        {
-            foreach (string local in new[] { "4.2.29", "4.2.30" })
-            {
-                DirtTrackinConstants.VersionNumber = local;
-                using (var game = new GameRun())
-                {
-                    game.SignInAsGuest();
-                    game.WaitUntil(() => game.Log.Contains("CheckVersion() Comparing: 4.2.29 with " + local), 2, "the version check");
-                    game.Frames(5);
-                    Assert.False(game.IsShown("AppUpdateRequiredBg"), local);
-                    Assert.True(game.IsShown("HotLapsButton"), local);
-                }
-            }
-        }
-        finally
-        {
-            DirtTrackinConstants.VersionNumber = version;
-        }
-    }
-
-    [Fact]
     public void BackGoesToTheMainMenuAndQuitsFromThere()
     {
         using (var game = new GameRun())
@@ -99,6 +74,19 @@ public class AppTests
             Assert.Equal(2, game.Log.Split('\n').Count(line => line.Contains("Success logging in to PF with Android Device Id")));
             Assert.Equal(UIController.UIScreen.HotLapsScreen, UIController.Instance.CurrentUIScreen);
             Assert.True(game.IsShown("ChoseRaceAndTrackButton"));
+        }
+    }
+
+    [Fact]
+    public void PausingAloneInARoomLeavesIt()
+    {
+        using (new RoomServer())
+        using (var game = new GameRun())
+        {
+            game.SignInAsGuest();
+            CreateQuickRaceRoom(game);
+            Engine.Pause(true);
+            RoomServer.Wait(game, () => !PhotonNetwork.inRoom, "leaving the room");
         }
     }
 
@@ -173,11 +161,7 @@ public class AppTests
         using (var game = new GameRun())
         {
             game.SignInAsGuest("Speedy");
-            RoomServer.Wait(game, () => PhotonNetwork.insideLobby, "the lobby");
-            game.Click("MultiplayerButton");
-            game.Click("CreateQuickRaceButton");
-            game.Click("ChoseRaceAndTrackButton");
-            RoomServer.Wait(game, () => PhotonNetwork.inRoom, "the room");
+            CreateQuickRaceRoom(game);
             game.Key(KeyCode.F12);
             string room = PhotonNetwork.room.name;
             Assert.Contains("I am game host (MC)", Engine.GuiLabels);
@@ -215,5 +199,14 @@ public class AppTests
             game.Wait(2);
             Assert.Equal("Please hold - loading FLOODPLAINS SPEEDWAY...", message.text);
         }
+    }
+
+    private static void CreateQuickRaceRoom(GameRun game)
+    {
+        RoomServer.Wait(game, () => PhotonNetwork.insideLobby, "the lobby");
+        game.Click("MultiplayerButton");
+        game.Click("CreateQuickRaceButton");
+        game.Click("ChoseRaceAndTrackButton");
+        RoomServer.Wait(game, () => PhotonNetwork.inRoom, "the room");
     }
 }

@@ -11,6 +11,16 @@ using Xunit;
 public sealed class GameRun : IDisposable
 {
     private static bool _registered;
+
+    /// <summary>Where a test starts no room server, the game's connection attempts go to a free port that nothing listens on.</summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void PointPhotonAtAFreePort()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        Environment.SetEnvironmentVariable("PHOTON_PORT", ((System.Net.IPEndPoint)probe.LocalEndpoint).Port.ToString());
+        probe.Stop();
+    }
     private readonly TextWriter _console = Console.Out;
     private readonly StringWriter _log = new StringWriter();
 

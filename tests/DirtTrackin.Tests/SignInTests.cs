@@ -7,7 +7,7 @@ using Xunit;
 public class SignInTests
 {
     [Fact]
-    public void GuestSignInAsksANewPlayerForANameConnectsAndResumesByItselfOnRestart()
+    public void GuestSignInAsksANewPlayerForANameConnectsAndTheNextStartResumesItOnTheMainMenu()
     {
         string folder;
         using (var game = new GameRun())
@@ -31,6 +31,8 @@ public class SignInTests
             RoomServer.Wait(game, () => RoomServer.TriedToConnect(game), "a connection attempt");
             Assert.False(FB.IsLoggedIn);
             Assert.False(game.IsShown("NameInputField"));
+            Assert.True(game.IsShown("HotLapsButton"));
+            Assert.Equal("V" + DirtTrackinConstants.VersionNumber, game.Text("VersionText"));
             Assert.Equal("Speedy2", game.Text("PlayerUsernameText"));
         }
     }
@@ -102,11 +104,8 @@ public class SignInTests
             Assert.Equal("Racer99", game.Text("PlayerUsernameText"));
             game.WaitUntil(() => FB.IsLoggedIn, 2, "the resumed Facebook session");
             Assert.False(game.IsShown("NameInputField"));
-            Engine.PressKey(KeyCode.F12);
-            game.Frames(2);
-            Engine.ClickGuiButton("Delete Player Prefs");
-            game.Frames(2);
         }
+        PlayerPrefs.DeleteAll();
         using (var game = new GameRun(folder))
         {
             Assert.Contains("LoadDataFromPrefs() - Name:  - ", game.Log);
