@@ -147,7 +147,6 @@ internal static class MenuScreens
         // Shown at the load, as PrivateRacesUI's OnEnable takes the OK button's label from it.
         form.BgImage = Panel(form.transform, "PrivateRacesBg");
         Transform bg = form.BgImage.transform;
-        Label(bg, "PrivateRacesTitle", "Name your private race and choose a 4-digit PIN.");
         form.RaceNameInputField = InputNode(bg, "RaceNameInputField", "Race name");
         form.RacePasswordInputField = InputNode(bg, "RacePasswordInputField", "PIN");
         form.InappropriateNameText = Label(bg, "InappropriateNameText", "That name is not allowed.", false);
@@ -224,7 +223,6 @@ internal static class MenuScreens
         JoinPrivateRacePanel pin = Ui<JoinPrivateRacePanel>(parent, "JoinPrivateRacePanel");
         pin.PanelBg = Panel(pin.transform, "JoinPrivateRaceBg", false).gameObject;
         Transform bg = pin.PanelBg.transform;
-        Label(bg, "PinTitle", "Enter the race PIN.");
         pin.PinInputField = InputNode(bg, "PinInputField", "PIN");
         pin.WrongPinText = Label(bg, "WrongPinText", "", false);
         pin.OKButton = ButtonNode(bg, "PinOKButton", "OK");
@@ -236,7 +234,6 @@ internal static class MenuScreens
     {
         LobbyUI lobby = Ui<LobbyUI>(root, "LobbyUI");
         lobby.LobbyBg = Panel(lobby.transform, "LobbyBg", false).gameObject;
-        Label(lobby.LobbyBg.transform, "LobbyTitle", "Open races");
         Transform rooms = ListNode(lobby.LobbyBg.transform, "RoomList").content;
         lobby.RoomButtons = Enumerable.Range(1, DirtTrackinConstants.NUMBER_OF_PLAYERS)
             .Select(i => ButtonNode(rooms, "RoomButton" + i, ""))
@@ -287,7 +284,6 @@ internal static class MenuScreens
 
         career.DeleteAllProgressParentBg = Panel(bg, "DeleteAllProgressBg", false).gameObject;
         Transform confirm = career.DeleteAllProgressParentBg.transform;
-        Label(confirm, "DeleteAllProgressText", "Delete all career progress?");
         career.DeleteAllCareerModeProgressButton = ButtonNode(confirm, "DeleteAllCareerModeProgressButton", "Delete");
         career.CancelDeleteAllCareerModeProgressButton = ButtonNode(confirm, "CancelDeleteAllCareerModeProgressButton", "Cancel");
         return career;
@@ -305,7 +301,6 @@ internal static class MenuScreens
         StoreUI store = Ui<StoreUI>(root, "StoreUI");
         store.StoreBackground = Panel(store.transform, "StoreBackground", false).gameObject;
         Transform bg = store.StoreBackground.transform;
-        Label(bg, "StoreTitle", "Store");
         store.PurchaseTheClipTrackItem = StoreItem(bg, "PurchaseTheClipTrackItem", "The Clip", DirtTrackinConstants.AndroidSKUs.thecliptrack, DirtTrackinConstants.AppStoreSKUs.TheClipTrack);
         store.PurchaseSniperSpeedwayTrackItem = StoreItem(bg, "PurchaseSniperSpeedwayTrackItem", "Sniper Speedway", DirtTrackinConstants.AndroidSKUs.sniperspeedway, DirtTrackinConstants.AppStoreSKUs.SniperSpeedwayTrack);
         store.PurchaseSlideJobTrackItem = StoreItem(bg, "PurchaseSlideJobTrackItem", "Slide Job City", DirtTrackinConstants.AndroidSKUs.slidejobcity, DirtTrackinConstants.AppStoreSKUs.SlideJobCityTrack);
@@ -314,7 +309,6 @@ internal static class MenuScreens
 
         store.StorePopupGameObject = Panel(store.transform, "StorePopup", false).gameObject;
         Transform popup = store.StorePopupGameObject.transform;
-        Label(popup, "StorePopupText", "This track is locked. Get it in the store.");
         store.OpenStoreButton = ButtonNode(popup, "OpenStoreButton", "Open store");
         store.ClosePopupButton = ButtonNode(popup, "ClosePopupButton", "Close");
         return store;
@@ -408,7 +402,6 @@ internal static class MenuScreens
     {
         AppUpdateRequiredUI update = Ui<AppUpdateRequiredUI>(root, "AppUpdateRequiredUI");
         update.BgImage = Panel(update.transform, "AppUpdateRequiredBg", false);
-        Label(update.BgImage.transform, "AppUpdateRequiredText", "A new version is out. Update to keep racing.");
         update.DownloadButton = ButtonNode(update.BgImage.transform, "DownloadButton", "Update");
         return update;
     }
@@ -454,7 +447,6 @@ internal static class MenuScreens
         EnterNameUI enterName = Ui<EnterNameUI>(root, "EnterNameUI");
         enterName.BgGameObject = Panel(enterName.transform, "EnterNameBg", false).gameObject;
         Transform bg = enterName.BgGameObject.transform;
-        Label(bg, "EnterNameTitle", "Your racing name (4 to 15 characters):");
         enterName.NameInputField = InputNode(bg, "NameInputField", "");
         enterName.SetNameButton = ButtonNode(bg, "SetNameButton", "Set name");
         enterName.SetNameTextButton = ButtonNode(bg, "SetNameTextButton", "OK");
@@ -467,7 +459,6 @@ internal static class MenuScreens
     {
         NewsUI news = Ui<NewsUI>(root, "NewsUI");
         news.BlockingBgGo = Panel(news.transform, "NewsBg", false).gameObject;
-        Label(news.BlockingBgGo.transform, "NewsText", "New track: Down Under Speedway!");
         news.CloseButton = ButtonNode(news.BlockingBgGo.transform, "NewsCloseButton", "Close");
     }
 }
