@@ -346,14 +346,6 @@ internal static class MenuScreens
         return race;
     }
 
-    /// <summary>A touch control: an image with a pointer handler and a label.</summary>
-    private static T Control<T>(Transform parent, string name, string label) where T : Component
-    {
-        Image image = Panel(parent, name);
-        Label(image.transform, name + "Text", label);
-        return image.gameObject.AddComponent<T>();
-    }
-
     private static EndOfRaceUI EndOfRace(Transform root)
     {
         EndOfRaceUI end = Ui<EndOfRaceUI>(root, "EndOfRaceUI");

@@ -49,11 +49,17 @@ internal static class SceneParts
         return label;
     }
 
-    public static Button ButtonNode(Transform parent, string name, string label)
+    /// <summary>A control: an image with its label and the component T (a button, a toggle, a pointer handler).</summary>
+    public static T Control<T>(Transform parent, string name, string label) where T : Component
     {
         Image image = Panel(parent, name);
         Label(image.transform, name + "Text", label);
-        return image.gameObject.AddComponent<Button>();
+        return image.gameObject.AddComponent<T>();
+    }
+
+    public static Button ButtonNode(Transform parent, string name, string label)
+    {
+        return Control<Button>(parent, name, label);
     }
 
     /// <summary>The label of a button made by ButtonNode.</summary>
@@ -64,9 +70,7 @@ internal static class SceneParts
 
     public static Toggle ToggleNode(Transform parent, string name, string label, ToggleGroup group, bool isOn = false)
     {
-        Image image = Panel(parent, name);
-        Label(image.transform, name + "Text", label);
-        Toggle toggle = image.gameObject.AddComponent<Toggle>();
+        Toggle toggle = Control<Toggle>(parent, name, label);
         toggle.isOn = isOn;
         toggle.group = group;
         return toggle;
