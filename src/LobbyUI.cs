@@ -104,8 +104,6 @@ public class LobbyUI : MonoBehaviour
         bool isPrivate = _isPrivate;
         Debug.Log(string.Format("LobbyUI - Chose room {0}.", room));
 
-        // Clears the room and PIN state of any earlier join before taking this room's settings.
-        MyPlayer.Instance.RacerProfileInstance.ResetData();
         ApplicationManager.Instance.RoomToJoin = room;
         ApplicationManager.Instance.CurrentCarType = room.RaceType;
         ApplicationManager.Instance.ChosenRaceTrack = room.RaceTrackName;
