@@ -12,15 +12,24 @@ public sealed class GameRun : IDisposable
 {
     private static bool _registered;
 
-    /// <summary>Where a test starts no room server, the game's connection attempts go to a free port that nothing listens on.</summary>
+    /// <summary>
+    /// Before any test: where a test starts no room server, the game's connection attempts go to a
+    /// free port that nothing listens on; the data folders of earlier runs are deleted.
+    /// </summary>
     [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void PointPhotonAtAFreePort()
+    internal static void PrepareTestRun()
     {
         var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         probe.Start();
         Environment.SetEnvironmentVariable("PHOTON_PORT", ((System.Net.IPEndPoint)probe.LocalEndpoint).Port.ToString());
         probe.Stop();
+        // The devices of earlier runs go.
+        if (Directory.Exists(DataFolders))
+        {
+            Directory.Delete(DataFolders, true);
+        }
     }
+
     private readonly TextWriter _console = Console.Out;
     private readonly StringWriter _log = new StringWriter();
 
@@ -45,9 +54,11 @@ public sealed class GameRun : IDisposable
     /// <summary>Everything the game logged so far.</summary>
     public string Log => _log.ToString();
 
+    private static readonly string DataFolders = Path.Combine(Path.GetTempPath(), "dirttrackin-tests");
+
     public static string NewDataFolder()
     {
-        return Path.Combine(Path.GetTempPath(), "dirttrackin-tests", Guid.NewGuid().ToString("N"));
+        return Path.Combine(DataFolders, Guid.NewGuid().ToString("N"));
     }
 
     public void Frames(int count)
