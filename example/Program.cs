@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,10 +12,9 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        string folder = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("DIRTTRACKIN_DATA");
-        if (!string.IsNullOrEmpty(folder))
+        if (args.Length > 0)
         {
-            Engine.DataFolder = folder;
+            Engine.DataFolder = args[0];
         }
         GameScenes.Register();
         Application.LoadLevel(DirtTrackinConstants.BOOTSTRAP_SCENE);
@@ -148,7 +148,7 @@ public static class Program
                 Engine.SetAcceleration(new Vector3(Number(rest), 0f, -1f));
                 break;
             case "gui":
-                if (!Contains(Engine.GuiLabels, "[button] " + rest))
+                if (!Engine.GuiLabels.Contains("[button] " + rest))
                 {
                     Console.WriteLine("error: no GUI button '" + rest + "'");
                     return;
@@ -221,37 +221,11 @@ public static class Program
 
     private static float Number(string text) => float.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
 
-    private static bool Contains(IReadOnlyList<string> list, string item)
-    {
-        foreach (string s in list)
-        {
-            if (s == item)
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
     /// <summary>The one active object with that name, or whose path ends with "parent/child"; else prints an error.</summary>
     private static GameObject Find(string path)
     {
         path = path.Trim('"');
-        string[] parts = path.Split('/');
-        var found = new List<GameObject>();
-        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
-        {
-            Transform t = go.transform;
-            bool match = true;
-            for (int i = parts.Length - 1; i >= 0 && match; i--, t = t.parent)
-            {
-                match = t != null && t.name == parts[i];
-            }
-            if (match)
-            {
-                found.Add(go);
-            }
-        }
+        List<GameObject> found = Engine.FindGameObjects(path);
         if (found.Count == 1)
         {
             return found[0];

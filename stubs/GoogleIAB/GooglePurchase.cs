@@ -2,7 +2,7 @@
 /// <summary>A bought product.</summary>
 public class GooglePurchase
 {
-    public enum GooglePurchaseState { Purchased, Canceled, Refunded }
+    public enum GooglePurchaseState { Purchased }
 
     public string packageName;
     public string productId;

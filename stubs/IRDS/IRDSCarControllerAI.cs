@@ -48,6 +48,8 @@ public class IRDSCarControllerAI : MonoBehaviour
     private int _lapsDone;
     private float _lapTime;
     private IRDSLevelLoadVariables _settings;
+    private Rigidbody _body;
+    private CarControl _control;
 
     /// <summary>Metres covered since the start line; negative on the grid behind it.</summary>
     internal float Distance { get; private set; }
@@ -96,6 +98,8 @@ public class IRDSCarControllerAI : MonoBehaviour
         _lapsDone = 0;
         _lapTime = 0f;
         FinishingPlace = 0;
+        _body = GetComponent<Rigidbody>();
+        _control = GetComponent<CarControl>();
         _isRacing = driver != Driver.Remote;
         if (onRaceStart != null)
         {
@@ -114,10 +118,9 @@ public class IRDSCarControllerAI : MonoBehaviour
         _speed = NextSpeed(deltaTime);
         Distance += _speed * deltaTime;
         transform.position += transform.forward * (_speed * deltaTime);
-        Rigidbody body = GetComponent<Rigidbody>();
-        if (body != null)
+        if (_body != null)
         {
-            body.velocity = transform.forward * _speed;
+            _body.velocity = transform.forward * _speed;
         }
 
         if (FinishingPlace > 0)
@@ -168,10 +171,9 @@ public class IRDSCarControllerAI : MonoBehaviour
             return Mathf.MoveTowards(_speed, TopSpeed * share, Acceleration * deltaTime);
         }
 
-        CarControl control = GetComponent<CarControl>();
-        float direction = control.gearInput > 0 ? 1f : control.gearInput < 0 ? -1f : 0f;
-        float speed = _speed + direction * control.motorInput * Acceleration * deltaTime;
-        speed = Mathf.MoveTowards(speed, 0f, (RollingDeceleration + control.brakeInput * BrakeDeceleration) * deltaTime);
+        float direction = _control.gearInput > 0 ? 1f : _control.gearInput < 0 ? -1f : 0f;
+        float speed = _speed + direction * _control.motorInput * Acceleration * deltaTime;
+        speed = Mathf.MoveTowards(speed, 0f, (RollingDeceleration + _control.brakeInput * BrakeDeceleration) * deltaTime);
         return Mathf.Clamp(speed, -ReverseTopSpeed, TopSpeed);
     }
 }

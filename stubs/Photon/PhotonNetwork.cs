@@ -736,7 +736,7 @@ public static class PhotonNetwork
                     Engine.Post(() => Receive(this, message));
                 }
             }
-            catch (Exception e) when (e is SocketException || e is IOException || e is ObjectDisposedException)
+            catch (Exception e) when (e is SocketException || e is IOException || e is ObjectDisposedException || e is System.Text.Json.JsonException)
             {
                 if (Writer == null)
                 {

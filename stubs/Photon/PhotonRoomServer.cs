@@ -104,6 +104,10 @@ public class PhotonRoomServer
         catch (System.ObjectDisposedException)
         {
         }
+        catch (System.Text.Json.JsonException)
+        {
+            // A line that is not JSON: this connection is dropped.
+        }
         lock (_lock)
         {
             LeaveRoom(client);

@@ -107,10 +107,9 @@ public class AuthenticationValues
 {
     public CustomAuthenticationType AuthType { get; set; }
     public string UserId { get; set; }
-    private string _parameters = "";
 
     public void AddAuthParameter(string key, string value)
     {
-        _parameters += (_parameters.Length > 0 ? "&" : "") + System.Uri.EscapeDataString(key) + "=" + System.Uri.EscapeDataString(value ?? "");
+        // No authentication server here to send the parameter to.
     }
 }

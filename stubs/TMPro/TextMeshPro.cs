@@ -21,7 +21,6 @@ namespace TMPro
         private Color m_color = Color.white;
         private Color32 m_faceColor = new Color32(255, 255, 255, 255);
         private Color32 m_outlineColor = new Color32(0, 0, 0, 255);
-        [System.NonSerialized] private Material m_sharedMaterial;
 
         public string text
         {
@@ -53,12 +52,9 @@ namespace TMPro
             set => m_outlineColor = value;
         }
 
-        /// <summary>The material the text renders with: the font asset's.</summary>
-
-        /// <summary>Takes up the current font asset's material after a font change.</summary>
         public void UpdateFontAsset()
         {
-            m_sharedMaterial = m_fontAsset == null ? null : m_fontAsset.material;
+            // No renderer here, so nothing takes up the font asset's material.
         }
     }
 }

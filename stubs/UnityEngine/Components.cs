@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine's built-in components (Renderer, MeshRenderer, Rigidbody, Camera, Animator, CanvasGroup, Canvas, TextMesh): plain state, no rendering or physics.
+// Stand-in for UnityEngine's built-in components (Renderer, MeshRenderer, Rigidbody, Camera, Animator, CanvasGroup, TextMesh): plain state, no rendering or physics.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -117,9 +116,10 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
-
-        public void SetBool(string name, bool value) => _bools[name] = value;
+        public void SetBool(string name, bool value)
+        {
+            // No animation runs here, so nothing reads the parameter.
+        }
     }
 
     public class CanvasGroup : Behaviour
@@ -128,10 +128,6 @@ namespace UnityEngine
         public bool interactable = true;
         public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
-    }
-
-    public class Canvas : Behaviour
-    {
     }
 
     public class TextMesh : Component

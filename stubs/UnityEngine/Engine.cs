@@ -19,7 +19,6 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         private static readonly List<Action> Posted = new List<Action>();
         private static readonly List<Object> DestroyQueue = new List<Object>();
-        private static readonly List<KeyValuePair<float, Object>> TimedDestroys = new List<KeyValuePair<float, Object>>();
         private static readonly List<string> SceneNames = new List<string>();
         private static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
         private static readonly List<string> PrefabPaths = new List<string>();
@@ -33,6 +32,7 @@ namespace UnityEngine
         private static string _pendingLevel;
         private static AsyncOperation _pendingLevelOperation;
         private static string _dataFolder;
+        private static string _createdDataFolder;
         private static float _fixedTime;
 
         internal static List<string> GuiLines = new List<string>();
@@ -57,20 +57,28 @@ namespace UnityEngine
         /// <summary>The labels and buttons (prefixed "[button] ") of the last OnGUI pass.</summary>
         public static IReadOnlyList<string> GuiLabels => _lastGuiLines;
 
-        /// <summary>Env DIRTTRACKIN_DATA, else ~/.dirttrackin; created on use.</summary>
+        /// <summary>As set, else env DIRTTRACKIN_DATA, else ~/.dirttrackin; worked out and created once, at the first read after start or a set.</summary>
         public static string DataFolder
         {
             get
             {
-                string folder = _dataFolder ?? Environment.GetEnvironmentVariable("DIRTTRACKIN_DATA");
-                if (string.IsNullOrEmpty(folder))
+                if (_createdDataFolder == null)
                 {
-                    folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".dirttrackin");
+                    string folder = string.IsNullOrEmpty(_dataFolder) ? Environment.GetEnvironmentVariable("DIRTTRACKIN_DATA") : _dataFolder;
+                    if (string.IsNullOrEmpty(folder))
+                    {
+                        folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".dirttrackin");
+                    }
+                    Directory.CreateDirectory(folder);
+                    _createdDataFolder = folder;
                 }
-                Directory.CreateDirectory(folder);
-                return folder;
+                return _createdDataFolder;
             }
-            set => _dataFolder = value;
+            set
+            {
+                _dataFolder = value;
+                _createdDataFolder = null;
+            }
         }
 
         public static void RegisterScene(string name, Action build)
@@ -109,15 +117,21 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             Input.BeginFrame();
 
-            Action[] posted;
+            Action[] posted = null;
             lock (Posted)
             {
-                posted = Posted.ToArray();
-                Posted.Clear();
+                if (Posted.Count > 0)
+                {
+                    posted = Posted.ToArray();
+                    Posted.Clear();
+                }
             }
-            foreach (Action action in posted)
+            if (posted != null)
             {
-                Guard(action);
+                foreach (Action action in posted)
+                {
+                    Guard(action);
+                }
             }
             if (Tick != null)
             {
@@ -146,14 +160,6 @@ namespace UnityEngine
             _lastGuiLines = GuiLines;
             PendingGuiClick = null;
 
-            for (int i = TimedDestroys.Count - 1; i >= 0; i--)
-            {
-                if (TimedDestroys[i].Key <= Time.time)
-                {
-                    DestroyQueue.Add(TimedDestroys[i].Value);
-                    TimedDestroys.RemoveAt(i);
-                }
-            }
             while (DestroyQueue.Count > 0)
             {
                 Object[] queue = DestroyQueue.ToArray();
@@ -268,7 +274,6 @@ namespace UnityEngine
                 Posted.Clear();
             }
             DestroyQueue.Clear();
-            TimedDestroys.Clear();
             Coroutines.Clear();
             Invokes.Clear();
             Input.Clear();
@@ -475,20 +480,13 @@ namespace UnityEngine
             }
         }
 
-        internal static void DestroyLater(Object obj, float delay)
+        internal static void DestroyLater(Object obj)
         {
             if (obj is null || obj.destroyed)
             {
                 return;
             }
-            if (delay > 0f)
-            {
-                TimedDestroys.Add(new KeyValuePair<float, Object>(Time.time + delay, obj));
-            }
-            else
-            {
-                DestroyQueue.Add(obj);
-            }
+            DestroyQueue.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -544,7 +542,7 @@ namespace UnityEngine
                     Messages.Send(mb, Messages.Prepare(mb).OnDestroy);
                 }
                 Coroutines.StopAll(mb);
-                Invokes.Cancel(mb, null);
+                Invokes.Cancel(mb);
             }
             c.destroyed = true;
         }
@@ -595,8 +593,13 @@ namespace UnityEngine
             }
         }
 
-        internal static GameObject FindGameObject(string path)
+        /// <summary>
+        /// Every active object with that name, or whose path ends with "parent/child" (a leading '/' anchors at a root),
+        /// in creation order.
+        /// </summary>
+        public static List<GameObject> FindGameObjects(string path)
         {
+            var found = new List<GameObject>();
             string[] parts = path.Trim('/').Split('/');
             bool anchored = path.StartsWith("/", StringComparison.Ordinal);
             for (int i = 0; i < Objects.Count; i++)
@@ -615,10 +618,10 @@ namespace UnityEngine
                 }
                 if (match && (!anchored || t.parentRef == null))
                 {
-                    return go;
+                    found.Add(go);
                 }
             }
-            return null;
+            return found;
         }
 
         // ---- Scenes and prefabs ----
@@ -686,8 +689,6 @@ namespace UnityEngine
             Input.Queue(key, false);
         }
 
-        /// <summary>Key goes down (or up) in the next frame and stays so.</summary>
-
         /// <summary>The touches Input reports from the next frame on, until set again.</summary>
         public static void SetTouches(params Touch[] touches) => Input.touchList = (Touch[])touches.Clone();
 
@@ -702,18 +703,7 @@ namespace UnityEngine
         {
             PointerDown(target, Vector2.zero);
             PointerUp(target, Vector2.zero);
-            PointerEventData data = NewPointerEvent(target, Vector2.zero);
-            GameObject handler = HandlerUp<IPointerClickHandler>(target);
-            if (handler != null)
-            {
-                foreach (IPointerClickHandler h in handler.GetComponents<IPointerClickHandler>())
-                {
-                    if (((Behaviour)h).isActiveAndEnabled)
-                    {
-                        Guard(() => h.OnPointerClick(data));
-                    }
-                }
-            }
+            SendPointerEvent<IPointerClickHandler>(target, Vector2.zero, (h, data) => h.OnPointerClick(data));
         }
 
         /// <summary>Pointer down on target at its position plus offset (selects the selectable under it).</summary>
@@ -722,32 +712,27 @@ namespace UnityEngine
             EventSystem system = CurrentEventSystem();
             GameObject selectable = HandlerUp<Selectable>(target);
             system.SetSelectedGameObject(selectable);
-            PointerEventData data = NewPointerEvent(target, offset);
-            GameObject handler = HandlerUp<IPointerDownHandler>(target);
-            if (handler != null)
-            {
-                foreach (IPointerDownHandler h in handler.GetComponents<IPointerDownHandler>())
-                {
-                    if (((Behaviour)h).isActiveAndEnabled)
-                    {
-                        Guard(() => h.OnPointerDown(data));
-                    }
-                }
-            }
+            SendPointerEvent<IPointerDownHandler>(target, offset, (h, data) => h.OnPointerDown(data));
         }
 
         /// <summary>Pointer up on target at its position plus offset.</summary>
         public static void PointerUp(GameObject target, Vector2 offset)
         {
+            SendPointerEvent<IPointerUpHandler>(target, offset, (h, data) => h.OnPointerUp(data));
+        }
+
+        /// <summary>To each active and enabled T handler of the nearest object up from target that has one.</summary>
+        private static void SendPointerEvent<T>(GameObject target, Vector2 offset, Action<T, PointerEventData> send)
+        {
             PointerEventData data = NewPointerEvent(target, offset);
-            GameObject handler = HandlerUp<IPointerUpHandler>(target);
+            GameObject handler = HandlerUp<T>(target);
             if (handler != null)
             {
-                foreach (IPointerUpHandler h in handler.GetComponents<IPointerUpHandler>())
+                foreach (T h in handler.GetComponents<T>())
                 {
-                    if (((Behaviour)h).isActiveAndEnabled)
+                    if (((Behaviour)(object)h).isActiveAndEnabled)
                     {
-                        Guard(() => h.OnPointerUp(data));
+                        Guard(() => send(h, data));
                     }
                 }
             }

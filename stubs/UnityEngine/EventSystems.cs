@@ -39,8 +39,6 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => currentSelectedGameObject = selected;
-
         private void OnEnable()
         {
             current = this;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's script messaging, coroutines and Invoke (methods found by name through reflection, private too).
+// Stand-in for Unity's script messaging, coroutines and InvokeRepeating (methods found by name through reflection, private too).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -271,17 +271,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in Running)
-            {
-                if (co.owner == owner && co.root == routine)
-                {
-                    co.done = true;
-                }
-            }
-        }
-
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine co in Running)
@@ -296,6 +285,7 @@ namespace UnityEngine
         internal static void Clear() => Running.Clear();
     }
 
+    /// <summary>InvokeRepeating's calls: each runs every Rate seconds from its start until its owner goes.</summary>
     internal static class Invokes
     {
         private sealed class Entry
@@ -328,24 +318,17 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (e.Rate > 0f)
-                {
-                    e.Time += e.Rate;
-                }
-                else
-                {
-                    e.Cancelled = true;
-                }
+                e.Time += e.Rate;
                 Messages.Call(e.Owner, e.Method, Array.Empty<object>());
             }
             Entries.RemoveAll(e => e.Cancelled);
         }
 
-        internal static void Cancel(MonoBehaviour owner, string method)
+        internal static void Cancel(MonoBehaviour owner)
         {
             foreach (Entry e in Entries)
             {
-                if (ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method))
+                if (ReferenceEquals(e.Owner, owner))
                 {
                     e.Cancelled = true;
                 }

@@ -33,8 +33,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
-
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
 
         public override int GetHashCode() => _id;
@@ -50,9 +48,7 @@ namespace UnityEngine
             return copy;
         }
 
-        public static void Destroy(Object obj) => Engine.DestroyLater(obj, 0f);
-
-        public static void Destroy(Object obj, float t) => Engine.DestroyLater(obj, t);
+        public static void Destroy(Object obj) => Engine.DestroyLater(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -84,10 +80,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public static Object[] FindObjectsOfType(Type type) => new List<Object>(Engine.FindActive(type)).ToArray();
-
-        public static Object Instantiate(Object original) => SceneCopy.Instantiate(original, null, null);
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
             SceneCopy.Instantiate(original, position, rotation);
 
@@ -104,23 +96,11 @@ namespace UnityEngine
 
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
             inScene = Engine.RegisterObject(this);
             AttachTransform(new Transform());
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         private void AttachTransform(Transform t)
@@ -186,12 +166,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                if (GetComponent(req.m_Type0) == null)
                 {
-                    if (needed != null && GetComponent(needed) == null)
-                    {
-                        AddComponent(needed);
-                    }
+                    AddComponent(req.m_Type0);
                 }
             }
             var c = (Component)Activator.CreateInstance(componentType, true);
@@ -238,19 +215,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in components)
-            {
-                if (type.IsInstanceOfType(c))
-                {
-                    list.Add(c);
-                }
-            }
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -290,7 +254,12 @@ namespace UnityEngine
         }
 
         /// <summary>Finds an active object by name, or by a path "parent/child" (a leading '/' anchors at a root).</summary>
-        public static GameObject Find(string name) => Engine.FindGameObject(name);    }
+        public static GameObject Find(string name)
+        {
+            List<GameObject> found = Engine.FindGameObjects(name);
+            return found.Count > 0 ? found[0] : null;
+        }
+    }
 
     public class Component : Object
     {
@@ -316,11 +285,8 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => gameObjectRef.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObjectRef.GetComponent(type);
         public T[] GetComponents<T>() => gameObjectRef.GetComponents<T>();
-        public Component[] GetComponents(Type type) => gameObjectRef.GetComponents(type);
         public T GetComponentInChildren<T>() => gameObjectRef.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => gameObjectRef.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => gameObjectRef.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObjectRef.GetComponentsInChildren<T>(includeInactive);
     }
@@ -362,15 +328,6 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(routine);
 
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
-
-        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
-
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Invokes.Add(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => Invokes.Cancel(this, null);
-
-        public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
-
     }
 }

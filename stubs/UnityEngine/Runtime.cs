@@ -50,14 +50,11 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
         OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13,
-        LinuxEditor = 16,
     }
 
     public static class Application
@@ -160,8 +157,6 @@ namespace UnityEngine
                 return Data.Ints.TryGetValue(key, out int v) ? v : defaultValue;
             }
         }
-
-        public static float GetFloat(string key) => GetFloat(key, 0f);
 
         public static float GetFloat(string key, float defaultValue)
         {
@@ -371,16 +366,12 @@ namespace UnityEngine
     public enum FontStyle
     {
         Normal = 0,
-        Bold = 1,
         Italic = 2,
-        BoldAndItalic = 3,
     }
 
     public enum RigidbodyInterpolation
     {
         None = 0,
-        Interpolate = 1,
-        Extrapolate = 2,
     }
 
     public class YieldInstruction
@@ -401,7 +392,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly System.Collections.IEnumerator root;
         internal readonly Stack<System.Collections.IEnumerator> stack = new Stack<System.Collections.IEnumerator>();
         internal bool done;
         internal int readyFrame;
@@ -411,7 +401,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, System.Collections.IEnumerator routine)
         {
             this.owner = owner;
-            root = routine;
             stack.Push(routine);
         }
     }

@@ -76,8 +76,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetParent(Transform parent) => SetParent(parent, true);
-
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (parent == parentRef)

@@ -172,7 +172,6 @@ namespace UnityEngine.UI
         private bool m_IsOn;
         private ToggleGroup m_Group;
 
-        public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         public ToggleGroup group
@@ -360,33 +359,12 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        [Serializable]
-        public class ScrollEvent : UnityEvent<float>
-        {
-        }
-
         private float m_Value;
-        private ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-        public ScrollEvent onValueChanged
-        {
-            get => m_OnValueChanged;
-            set => m_OnValueChanged = value;
-        }
 
         public float value
         {
             get => m_Value;
-            set
-            {
-                float v = Mathf.Clamp01(value);
-                if (m_Value == v)
-                {
-                    return;
-                }
-                m_Value = v;
-                m_OnValueChanged.Invoke(v);
-            }
+            set => m_Value = Mathf.Clamp01(value);
         }
     }
 
