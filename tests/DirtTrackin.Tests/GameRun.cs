@@ -165,10 +165,17 @@ public sealed class GameRun : IDisposable
         Frames(5);
         if (IsShown("NameInputField"))
         {
-            Type("NameInputField", name);
-            Click("SetNameButton");
+            SetName(name);
         }
         WaitForPlayerData();
+    }
+
+    /// <summary>Waits for the name popup (a new account asks for a name) and sets the name.</summary>
+    public void SetName(string name)
+    {
+        WaitUntil(() => IsShown("NameInputField"), 2, "the name popup");
+        Type("NameInputField", name);
+        Click("SetNameButton");
     }
 
     /// <summary>Waits until the player's career and title data have loaded, then closes the news.</summary>

@@ -13,14 +13,10 @@ public class SignInTests
         using (var game = new GameRun())
         {
             folder = game.DataFolder;
-            game.WaitUntil(() => game.IsShown("NameInputField"), 2, "the name popup of the Facebook sign-in");
-            game.Type("NameInputField", "Speedy");
-            game.Click("SetNameButton");
+            game.SetName("Speedy");
             game.Click("GuestLoginButton");
             Assert.False(game.IsShown("GuestLoginButton"));
-            game.WaitUntil(() => game.IsShown("NameInputField"), 2, "the name popup of the new guest account");
-            game.Type("NameInputField", "Speedy2");
-            game.Click("SetNameButton");
+            game.SetName("Speedy2");
             Assert.False(game.IsShown("NameInputField"));
             Assert.Equal(DirtTrackinConstants.LastLoggedInMode.Guest, MyPlayer.Instance.RacerProfileInstance.LastLoggedInModeType);
             RoomServer.Wait(game, () => RoomServer.TriedToConnect(game), "a connection attempt");
@@ -57,9 +53,7 @@ public class SignInTests
         using (new RoomServer())
         using (var game = new GameRun())
         {
-            game.WaitUntil(() => game.IsShown("NameInputField"), 2, "the name popup");
-            game.Type("NameInputField", "Speedy");
-            game.Click("SetNameButton");
+            game.SetName("Speedy");
             game.CloseNews();
             RoomServer.Wait(game, () => PhotonNetwork.connected, "the connection");
             game.Click("HotLapsButton");
@@ -85,9 +79,7 @@ public class SignInTests
         using (var game = new GameRun())
         {
             folder = game.DataFolder;
-            game.WaitUntil(() => game.IsShown("NameInputField"), 2, "the name popup of the Facebook sign-in");
-            game.Type("NameInputField", "Speedy");
-            game.Click("SetNameButton");
+            game.SetName("Speedy");
             game.WaitForPlayerData();
             game.Click("HotLapsButton");
             game.Click("SettingsButton");
