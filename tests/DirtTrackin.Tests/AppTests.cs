@@ -204,9 +204,7 @@ public class AppTests
     private static void CreateQuickRaceRoom(GameRun game)
     {
         RoomServer.Wait(game, () => PhotonNetwork.insideLobby, "the lobby");
-        game.Click("MultiplayerButton");
-        game.Click("CreateQuickRaceButton");
-        game.Click("ChoseRaceAndTrackButton");
+        game.CreateQuickRace();
         RoomServer.Wait(game, () => PhotonNetwork.inRoom, "the room");
     }
 }

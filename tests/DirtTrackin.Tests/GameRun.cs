@@ -185,6 +185,18 @@ public sealed class GameRun : IDisposable
         CloseNews();
     }
 
+    /// <summary>From the main menu: creates a quick online race with the track and car type toggles picked.</summary>
+    public void CreateQuickRace(params string[] picks)
+    {
+        Click("MultiplayerButton");
+        Click("CreateQuickRaceButton");
+        foreach (string pick in picks)
+        {
+            Click(pick);
+        }
+        Click("ChoseRaceAndTrackButton");
+    }
+
     /// <summary>Closes the news popup if it shows.</summary>
     public void CloseNews()
     {

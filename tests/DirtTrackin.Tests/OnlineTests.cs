@@ -13,11 +13,7 @@ public class OnlineTests
         {
             GameRun game = online.Game;
             SecondPlayer bob = online.Other;
-            game.Click("MultiplayerButton");
-            game.Click("CreateQuickRaceButton");
-            game.Click("Brownstown");
-            game.Click("Modified");
-            game.Click("ChoseRaceAndTrackButton");
+            game.CreateQuickRace("Brownstown", "Modified");
 
             online.Until(() => bob.Screen().Contains("[button] JoinRandomRaceButton: Join random race"), "the race offered at random");
             bob.Do("click JoinRandomRaceButton");
@@ -47,9 +43,7 @@ public class OnlineTests
         {
             GameRun game = online.Game;
             SecondPlayer bob = online.Other;
-            game.Click("MultiplayerButton");
-            game.Click("CreateQuickRaceButton");
-            game.Click("ChoseRaceAndTrackButton");
+            game.CreateQuickRace();
 
             bob.Do("click GoToLobbyButton");
             online.Until(() => bob.Screen().Contains("[button] RoomButton1: FLOODPLAINS SPEEDWAY - LateModel - 1/8 players"), "the race in the lobby");
@@ -130,10 +124,7 @@ public class OnlineTests
             game.Click("PurchaseTheClipTrackButton");
             game.Wait(1);
             game.Click("HomeButton");
-            game.Click("MultiplayerButton");
-            game.Click("CreateQuickRaceButton");
-            game.Click("TheClip");
-            game.Click("ChoseRaceAndTrackButton");
+            game.CreateQuickRace("TheClip");
             online.Until(() => Racers(Screen()).Count == 1, "player 1 in the room at The Clip");
 
             online.Run(6);
