@@ -112,6 +112,8 @@ public class CareerTests
             game.Click("CareerModeButton");
             Assert.Equal("20/20", game.Text("CurrentWeekText"));
             Assert.StartsWith("Alden Brooks 190, You 152, Boyd Castellan 133", Standings(game));
+            Assert.Equal(1, CareerModeManager.Instance.GetMyGridPosition());
+            Assert.Equal("Alden Brooks", CareerModeManager.Instance.GetDriverNameOnGridPosition(0));
             game.Click("CareerBackButton");
 
             FinishRace(1);

@@ -191,10 +191,12 @@ public class RaceTests
     }
 
     [Fact]
-    public void LapRecordsKeepTheFasterLapAndStoredTimesDecodeToSeconds()
+    public void LapRecordsKeepTheFasterLapOnTheDeviceAndOnTheServerWhichHandsItBackAtTheNextStart()
     {
+        string folder;
         using (var game = new GameRun())
         {
+            folder = game.DataFolder;
             game.SignInAsGuest();
             PlayerDataManager data = PlayerDataManager.Instance;
             Assert.Equal(-1f, data.GetRecordForTrackAndCar());
@@ -203,7 +205,17 @@ public class RaceTests
             Assert.Equal(30f, data.GetRecordForTrackAndCar());
             Assert.True(data.UpdateLocalScore(29f));
             Assert.Equal(29f, data.GetRecordForTrackAndCar());
-            Assert.Equal(42.5f, PlayerDataManager.GetRealTimeFromStoredInt(95750000));
+
+            data.UpdateLeaderboardDataCloudScriptRequest(DirtTrackinConstants.RaceTrack.Brownstown, DirtTrackinConstants.CarType.Modified, 42.5f);
+            data.UpdateLeaderboardDataCloudScriptRequest(DirtTrackinConstants.RaceTrack.Brownstown, DirtTrackinConstants.CarType.Modified, 50f);
+            game.Frames(5);
+        }
+
+        using (var game = GameRun.Restart(folder))
+        {
+            const string record = "Brownstown_Modified_LEADERBOARD_2";
+            game.WaitUntil(() => PlayerDataManager.Instance.MyPlayerStatistics.ContainsKey(record), 2, "the stored record");
+            Assert.Equal(42.5f, PlayerDataManager.Instance.MyPlayerStatistics[record]);
         }
     }
 
