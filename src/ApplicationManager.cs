@@ -223,7 +223,7 @@ public class ApplicationManager : MonoBehaviour
             else
             {
                 // if we are alone in the room, leave it before pausing
-                if (RoomToJoin.TotalPlayerCount <= 1)
+                if (PhotonNetwork.room.playerCount <= 1)
                 {
                     Debug.Log("ApplicationManager.PausingGame. I am alone in room - Disconnect.");
                     PhotonNetwork.LeaveRoom();

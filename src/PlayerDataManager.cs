@@ -279,23 +279,18 @@ public class PlayerDataManager : MonoBehaviour
     private void CheckVersion(string text)
     {
         Debug.LogWarning(string.Format("PlayerDatamanager.CheckVersion() Comparing: {0} with {1}.", text, DirtTrackinConstants.VersionNumber));
-        // Dots become zeros so a dotted version can be compared as one integer, e.g. "1.2.3"
-        // becomes 10203. TryParse leaves 0 when parsing fails.
-        string versionText = text.Replace('.', '0');
-
-        int resultVersion;
-        bool result = int.TryParse(versionText, out resultVersion);
+        // Compared part by part as versions; a server text that does not parse never forces the update.
+        Version resultVersion;
+        bool result = Version.TryParse(text, out resultVersion);
         Debug.Log(result ? string.Format("Success parse: {0}", resultVersion) : string.Format("Failed parsing {0}", text));
 
-        versionText = DirtTrackinConstants.VersionNumber.Replace('.', '0');
-
-        int currentVersion;
-        bool result2 = int.TryParse(versionText, out currentVersion);
+        Version currentVersion;
+        bool result2 = Version.TryParse(DirtTrackinConstants.VersionNumber, out currentVersion);
         Debug.Log(result2 ? string.Format("Success parse: {0}", currentVersion) : string.Format("Failed parsing {0}", DirtTrackinConstants.VersionNumber));
 
         // An equal or newer local version returns without changing the screen; only a lower one
         // forces the update screen.
-        if (currentVersion >= resultVersion)
+        if (!result || currentVersion >= resultVersion)
         {
             return;
         }

@@ -258,13 +258,15 @@ public class UIController : MonoBehaviour
                 this.TopHUDUIInstance.ShowTopHUD(false);
                 this.BottomHUDUIInstance.ShowBottomHUD(false);
                 this.CareerModeUIInstance.Show(true);
+                ApplicationManager.Instance.IrdsLevelLoadVariablesInstance.instantiateCarsManually = false;
+                ApplicationManager.Instance.IrdsLevelLoadVariablesInstance.preloadCarsEnabled = true;
                 break;
             case UIScreen.HotLapsScreen:
                 this.TopHUDUIInstance.ShowTopHUD(true);
                 this.CreateQuickRaceUI.ShowCreateRaceUI(true);
                 // The back button is enabled after ShowTopHUD, which does not set it.
                 this.TopHUDUIInstance.BackButton.gameObject.SetActive(true);
-                // Hot laps and single player let the level loader preload cars; multiplayer
+                // Career, hot laps and single player let the level loader preload cars; multiplayer
                 // options switch to manual instantiation instead.
                 ApplicationManager.Instance.IrdsLevelLoadVariablesInstance.instantiateCarsManually = false;
                 ApplicationManager.Instance.IrdsLevelLoadVariablesInstance.preloadCarsEnabled = true;

@@ -1,5 +1,9 @@
 // The app around the races: update check, back key, pause and resume, news, debug overlay, animated parts.
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -7,24 +11,38 @@ using Xunit;
 public class AppTests
 {
     [Fact]
-    public void AppUpdateRequiredShowsWhenTheServersVersionIsNewerAndItsButtonOpensTheStore()
+    public void AppUpdateRequiredShowsOnlyWhenTheServersVersionIsNewerAndItsButtonOpensTheStore()
     {
-        string version = DirtTrackinConstants.VersionNumber;
+        string titleData = Path.Combine(AppContext.BaseDirectory, "PlayFab", "TitleData.json");
+        string saved = File.ReadAllText(titleData);
         try
         {
-            DirtTrackinConstants.VersionNumber = "4.2.28";
-            using (var game = new GameRun())
+            // Versions whose parts differ in length from the app's 4.2.29: one older, one newer.
+            foreach (string serverVersion in new[] { "4.2.1", "4.3.0" })
             {
-                game.SignInAsGuest();
-                game.WaitUntil(() => game.IsShown("AppUpdateRequiredBg"), 2, "the update screen");
-                Assert.False(game.IsShown("HotLapsButton"));
-                game.Click("DownloadButton");
-                Assert.Contains("[open url] market://details?id=", game.Log);
+                var data = JsonSerializer.Deserialize<Dictionary<string, string>>(saved);
+                data["ANDROID_VERSION"] = serverVersion;
+                File.WriteAllText(titleData, JsonSerializer.Serialize(data));
+                using (var game = new GameRun())
+                {
+                    game.SignInAsGuest();
+                    if (serverVersion == "4.2.1")
+                    {
+                        game.Wait(1f);
+                        Assert.False(game.IsShown("AppUpdateRequiredBg"));
+                        Assert.True(game.IsShown("HotLapsButton"));
+                        continue;
+                    }
+                    game.WaitUntil(() => game.IsShown("AppUpdateRequiredBg"), 2, "the update screen");
+                    Assert.False(game.IsShown("HotLapsButton"));
+                    game.Click("DownloadButton");
+                    Assert.Contains("[open url] market://details?id=", game.Log);
+                }
             }
         }
         finally
         {
-            DirtTrackinConstants.VersionNumber = version;
+            File.WriteAllText(titleData, saved);
         }
     }
 
@@ -78,15 +96,24 @@ public class AppTests
     }
 
     [Fact]
-    public void PausingAloneInARoomLeavesIt()
+    public void PausingInARoomHandsTheHostRoleOnAndLeavesTheRoomWhenAlone()
     {
-        using (new RoomServer())
-        using (var game = new GameRun())
+        using (var online = new Online("Alice", "Bobby"))
         {
-            game.SignInAsGuest();
-            CreateQuickRaceRoom(game);
+            GameRun game = online.Game;
+            SecondPlayer bob = online.Other;
+            game.CreateQuickRace();
+            online.Until(() => bob.Screen().Contains("[button] JoinRandomRaceButton"), "player 1's race offered");
+            bob.Do("click JoinRandomRaceButton");
+            online.Until(() => PhotonNetwork.inRoom && PhotonNetwork.room.playerCount == 2, "player 2 in the room");
             Engine.Pause(true);
-            RoomServer.Wait(game, () => !PhotonNetwork.inRoom, "leaving the room");
+            online.Until(() => Online.Racers(bob.Screen()).GetValueOrDefault("Bobby", "").EndsWith(" Host"), "player 2 the host");
+            Assert.Contains("I was MC - Setting someone else as master client.", game.Log);
+            Engine.Pause(false);
+            bob.Do("click ConnectionCloseButton");
+            online.Until(() => PhotonNetwork.isMasterClient && PhotonNetwork.room.playerCount == 1, "player 1 alone in the room");
+            Engine.Pause(true);
+            online.Until(() => !PhotonNetwork.inRoom, "leaving the room");
         }
     }
 

@@ -14,6 +14,9 @@ public class CareerTests
         using (var game = GameRun.StartSignedIn("Speedy"))
         {
             folder = game.DataFolder;
+            // The multiplayer menu switches the level loader to manual cars; the career switches it back.
+            game.Click("MultiplayerButton");
+            game.Click("HomeButton");
             game.Click("CareerModeButton");
             Assert.Equal("Series: Street Stock Novice - Easy", game.Text("CurrentStageText"));
             Assert.Equal("1/20", game.Text("CurrentWeekText"));
