@@ -10,6 +10,9 @@ public static class Program
 {
     private const int SettleFrames = 5;
 
+    /// <summary>Between pause and resume the app runs no frames, as on a device in the background.</summary>
+    private static bool _paused;
+
     public static int Main(string[] args)
     {
         if (args.Length > 0)
@@ -63,7 +66,7 @@ public static class Program
 
     private static void Run(int frames)
     {
-        for (int i = 0; i < frames && !Engine.QuitRequested; i++)
+        for (int i = 0; i < frames && !Engine.QuitRequested && !_paused; i++)
         {
             Engine.Step();
         }
@@ -156,12 +159,20 @@ public static class Program
                 Engine.ClickGuiButton(rest);
                 break;
             case "wait":
+                if (_paused)
+                {
+                    // Real time passes, as for a device left in the background.
+                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Number(rest)));
+                    return;
+                }
                 Run((int)Math.Ceiling(Number(rest) / Engine.FrameDelta));
                 return;
             case "pause":
                 Engine.Pause(true);
+                _paused = true;
                 break;
             case "resume":
+                _paused = false;
                 Engine.Pause(false);
                 break;
             case "show":

@@ -1,4 +1,4 @@
-// Stand-in for the PlayFab SDK's PlayFabClientAPI (a plain local backend kept in a JSON file in the data folder).
+// Stand-in for the PlayFab SDK's PlayFabClientAPI (a plain local backend kept in a JSON file in the data folder or PLAYFAB_DATA).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,8 +12,9 @@ namespace PlayFab
 {
     /// <summary>
     /// Each call is answered at the start of the next frame, as a web call would be. Accounts,
-    /// display names, user data and statistics live in playfab.json in Engine.DataFolder; title data
-    /// comes from PlayFab/TitleData.json next to the assembly.
+    /// display names, user data and statistics live in playfab.json in the folder PLAYFAB_DATA names
+    /// (one backend for every device that names it), else in Engine.DataFolder; title data comes
+    /// from PlayFab/TitleData.json next to the assembly.
     /// </summary>
     public static class PlayFabClientAPI
     {
@@ -41,7 +42,7 @@ namespace PlayFab
 
         private static string StatePath
         {
-            get { return Path.Combine(Engine.DataFolder, "playfab.json"); }
+            get { return Path.Combine(Environment.GetEnvironmentVariable("PLAYFAB_DATA") ?? Engine.DataFolder, "playfab.json"); }
         }
 
         /// <summary>
@@ -217,6 +218,7 @@ namespace PlayFab
 
         private static void Save(ServerState state)
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(StatePath));
             File.WriteAllText(StatePath, JsonSerializer.Serialize(state, new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
         }
     }

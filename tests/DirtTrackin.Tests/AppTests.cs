@@ -202,7 +202,7 @@ public class AppTests
     }
 
     [Fact]
-    public void ConnectionScreenAnimatesItsWaitBarReadyButtonAndMessageWhileWaitingForARoom()
+    public void ConnectionScreenAnimatesItsWaitBarAndMessageWhileWaitingForARoomAndItsReadyButtonOnceInIt()
     {
         using (var game = new GameRun())
         {
@@ -211,20 +211,29 @@ public class AppTests
             game.Click("ChoseRaceAndTrackButton");
             Assert.True(game.IsShown("PleaseWait"));
             Scrollbar bar = game.Find("PleaseWaitScrollbar").GetComponent<Scrollbar>();
-            Image ready = game.Find("StartRaceButton").GetComponent<Image>();
             Text message = UIController.Instance.MultiplayerUIInstance.RaceConnectionPanelUI.CreatingRaceMessageText;
             string typed = message.text;
             float start = bar.value;
 
             game.Wait(0.5f);
             Assert.InRange(bar.value - start, 0.3f, 0.5f);
-            Assert.InRange(ready.color.a, 0.2f, 0.8f);
             Assert.StartsWith(typed, message.text);
             Assert.NotEqual(typed, message.text);
             game.WaitUntil(() => bar.value < start, 2, "the wait bar to start over");
-            game.WaitUntil(() => ready.color.a > 0.9f, 2, "the ready button to fade in again");
             game.Wait(2);
             Assert.Equal("Please hold - loading FLOODPLAINS SPEEDWAY...", message.text);
+            Assert.False(game.IsShown("StartRaceButton"));
+        }
+
+        using (new RoomServer())
+        using (var game = new GameRun())
+        {
+            CreateQuickRaceRoom(game);
+            game.Frames(1);
+            Image ready = game.Find("StartRaceButton").GetComponent<Image>();
+            game.Wait(0.5f);
+            Assert.InRange(ready.color.a, 0.2f, 0.8f);
+            game.WaitUntil(() => ready.color.a > 0.9f, 2, "the ready button to fade in again");
         }
     }
 
