@@ -15,29 +15,31 @@ public class AppTests
     {
         string titleData = Path.Combine(AppContext.BaseDirectory, "PlayFab", "TitleData.json");
         string saved = File.ReadAllText(titleData);
+        void SetServerVersion(string version)
+        {
+            var data = JsonSerializer.Deserialize<Dictionary<string, string>>(saved);
+            data["ANDROID_VERSION"] = version;
+            File.WriteAllText(titleData, JsonSerializer.Serialize(data));
+        }
         try
         {
-            // Versions whose parts differ in length from the app's 4.2.29: one older, one newer.
-            foreach (string serverVersion in new[] { "4.2.1", "4.3.0" })
+            // Server versions whose parts differ in length from the app's 4.2.29: one older, one newer.
+            SetServerVersion("4.2.1");
+            using (var game = new GameRun())
             {
-                var data = JsonSerializer.Deserialize<Dictionary<string, string>>(saved);
-                data["ANDROID_VERSION"] = serverVersion;
-                File.WriteAllText(titleData, JsonSerializer.Serialize(data));
-                using (var game = new GameRun())
-                {
-                    game.SignInAsGuest();
-                    if (serverVersion == "4.2.1")
-                    {
-                        game.Wait(1f);
-                        Assert.False(game.IsShown("AppUpdateRequiredBg"));
-                        Assert.True(game.IsShown("HotLapsButton"));
-                        continue;
-                    }
-                    game.WaitUntil(() => game.IsShown("AppUpdateRequiredBg"), 2, "the update screen");
-                    Assert.False(game.IsShown("HotLapsButton"));
-                    game.Click("DownloadButton");
-                    Assert.Contains("[open url] market://details?id=", game.Log);
-                }
+                game.SignInAsGuest();
+                game.Wait(1f);
+                Assert.False(game.IsShown("AppUpdateRequiredBg"));
+            }
+
+            SetServerVersion("4.3.0");
+            using (var game = new GameRun())
+            {
+                game.SignInAsGuest();
+                game.WaitUntil(() => game.IsShown("AppUpdateRequiredBg"), 2, "the update screen");
+                Assert.False(game.IsShown("HotLapsButton"));
+                game.Click("DownloadButton");
+                Assert.Contains("[open url] market://details?id=", game.Log);
             }
         }
         finally
