@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Threading;
 using PlayFab.ClientModels;
 using UnityEngine;
 
@@ -168,6 +169,7 @@ namespace PlayFab
         {
             Engine.Post(() =>
             {
+                using FileStream backend = HoldBackend();
                 ServerState state = Load();
                 string playFabId;
                 bool newlyCreated = !state.Logins.TryGetValue(identity, out playFabId);
@@ -201,6 +203,7 @@ namespace PlayFab
                     errorCallback(Error(401, "Unauthorized", PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method"));
                     return;
                 }
+                using FileStream backend = HoldBackend();
                 ServerState state = Load();
                 resultCallback(answer(state, state.Accounts[_playFabId]));
             });
@@ -211,6 +214,25 @@ namespace PlayFab
             return new PlayFabError { HttpCode = httpCode, HttpStatus = httpStatus, Error = error, ErrorMessage = message };
         }
 
+        /// <summary>
+        /// Keeps every other process (and device) out of the backend until the stream is closed.
+        /// </summary>
+        private static FileStream HoldBackend()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(StatePath));
+            while (true)
+            {
+                try
+                {
+                    return new FileStream(StatePath + ".lock", FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+                }
+                catch (IOException)
+                {
+                    Thread.Sleep(10);
+                }
+            }
+        }
+
         private static ServerState Load()
         {
             return File.Exists(StatePath) ? JsonSerializer.Deserialize<ServerState>(File.ReadAllText(StatePath)) : new ServerState();
@@ -218,7 +240,6 @@ namespace PlayFab
 
         private static void Save(ServerState state)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(StatePath));
             File.WriteAllText(StatePath, JsonSerializer.Serialize(state, new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
         }
     }
