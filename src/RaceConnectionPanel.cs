@@ -55,6 +55,7 @@ public class RaceConnectionPanel : MonoBehaviour
         ShowConnectedPlayersUI(false);
 
         StartRaceButton.interactable = true;
+        StartRaceButton.gameObject.SetActive(false);
 
         // Runs until the component is disabled; the loop checks enabled itself, so it polls once a
         // second regardless of room state.

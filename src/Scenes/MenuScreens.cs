@@ -204,8 +204,6 @@ internal static class MenuScreens
             .ToArray();
 
         connection.StartRaceButton = ButtonNode(panel, "StartRaceButton", "Ready");
-        // Hidden until Update sees the player in the room.
-        connection.StartRaceButton.gameObject.SetActive(false);
         FadeInOut pulse = connection.StartRaceButton.gameObject.AddComponent<FadeInOut>();
         pulse.ImageToFade = connection.StartRaceButton.GetComponent<Image>();
         pulse.AnimateIfNotInterectable = true;

@@ -236,6 +236,17 @@ public class AppTests
             game.Wait(0.5f);
             Assert.InRange(ready.color.a, 0.2f, 0.8f);
             game.WaitUntil(() => ready.color.a > 0.9f, 2, "the ready button to fade in again");
+
+            game.Click("ConnectionCloseButton");
+            RoomServer.Wait(game, () => PhotonNetwork.insideLobby, "the lobby again");
+            game.Click("CreateQuickRaceButton");
+            Engine.Click(game.Find("ChoseRaceAndTrackButton"));
+            Assert.True(game.IsShown("ConnectionCloseButton"));
+            Assert.False(game.IsShown("StartRaceButton"));
+            RoomServer.Wait(game, () => PhotonNetwork.inRoom, "the room again");
+            game.Frames(1);
+            game.Click("StartRaceButton");
+            game.WaitUntil(() => game.IsShown("IsReadyToRaceText") && game.Text("IsReadyToRaceText") == "Ready", 2, "the player ready");
         }
     }
 
