@@ -87,7 +87,7 @@ public class AICar : MonoBehaviour
         if (_currentLapNumber % 5 == 0)
         {
             // Runs after laps 5, 10, 15 and so on, counting from one.
-            NotificationManager.Instance.AddMessageToQueue(string.Format(" <color=#00a5fe>{0}</color> completed lap {1} in <color=#00a5fe>{2:0:00s}</color>", DriverName, _currentLapNumber, lapTime));
+            NotificationManager.Instance.AddMessageToQueue(string.Format(" <color=#00a5fe>{0}</color> completed lap {1} in <color=#00a5fe>{2:0.00s}</color>", DriverName, _currentLapNumber, lapTime));
         }
     }
 

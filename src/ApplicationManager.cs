@@ -293,7 +293,7 @@ public class ApplicationManager : MonoBehaviour
         IrdsLevelLoadVariablesInstance.laps = NumberOfLaps;
         Debug.Log(string.Format("ApplicationManager.SetNumberOfLaps() - Laps #: {0}", NumberOfLaps));
         // save as preferred number of laps for this device
-        PlayerPrefs.SetInt(DirtTrackinConstants.PREFERRED_LAP_COUNT, numberOfLaps);
+        PlayerPrefs.SetInt(DirtTrackinConstants.PREFERRED_LAP_COUNT, NumberOfLaps);
     }
 
     public void SetAIDifficulty(DirtTrackinConstants.AIDifficultyLevel aiDifficulty)

@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// Touch arrow that, while held, sends a steer value growing with hold time, and sends zero every
-/// frame once released.
+/// frame once released, and once when hidden.
 /// </summary>
 public class ArrowDirectionButton : MonoBehaviour, IPointerUpHandler, IPointerDownHandler
 {
@@ -35,6 +35,13 @@ public class ArrowDirectionButton : MonoBehaviour, IPointerUpHandler, IPointerDo
         _shouldSendUpdates = false;
         // Re-read on every enable so a changed setting applies the next time the button shows.
         SensitivityMultiplier = UIController.Instance.SettingsUIInstance.GetArrowDirectionSensitivity();
+    }
+
+    private void OnDisable()
+    {
+        // Hidden while held, it gets no pointer up; zero is sent once so steering lets go.
+        _shouldSendUpdates = false;
+        Update();
     }
 
     private void Update()

@@ -71,7 +71,8 @@ public class AutoTextTyper : MonoBehaviour
     {
         if(this._routines.ContainsKey(objText.gameObject))
         {
-            // Removes only the dictionary entry; the running coroutine keeps typing.
+            // Stops the running animation too, so a later SetText types alone.
+            this.StopCoroutine(this._routines[objText.gameObject]);
             this._routines.Remove(objText.gameObject);
         }
     }

@@ -110,9 +110,9 @@ public class CarInput : MonoBehaviour {
                 _edysCarControl.gearInput = 1;
             }
 
-            // Holding brake satisfies both tests, so this later one leaves the gear at -1.
-            if ((forwardSpeed < 0f && _edysCarControl.gearInput >= 0 && PowerValue > 0f) ||
-                ReverseValue > 0f)
+            // Only a car rolling backwards goes into reverse, so braking while moving forward
+            // keeps the gear at 1 and brakes.
+            if (forwardSpeed < 0f && _edysCarControl.gearInput >= 0 && (PowerValue > 0f || ReverseValue > 0f))
             {
                 _edysCarControl.gearInput = -1;
             }

@@ -209,9 +209,10 @@ public class CareerCarCustomizationUI : MonoBehaviour
         if (state)
         {
             // The backing field is set directly to avoid a redundant refresh; the setter on the
-            // next line refreshes once with both values reset.
+            // next line refreshes with both values reset, and the skin toggle follows it.
             _currentColorChoice = ColorChoice.BodyColor;
             CurrentCustomizationChoice = CustomizationChoice.SkinSelection;
+            SkinChoiceToggleButton.isOn = true;
         }
     }
 

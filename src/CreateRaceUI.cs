@@ -147,6 +147,7 @@ public class CreateRaceUI : MonoBehaviour
 
 	public void ShowCreateRaceUI(bool show) {
 		_showState = show;
+		_isInit = false;
 		CreateRacePanelTransform.gameObject.SetActive(show);
 		if (show) {
 			// This assumes 16 tracks spread across the scrollbar. For example, track index 15 maps
@@ -184,6 +185,7 @@ public class CreateRaceUI : MonoBehaviour
 	/// </summary>
 	public void ShowCreatePrivateRaceUI(bool show) {
 		_showState = show;
+		_isInit = false;
 		LapsSlider.gameObject.SetActive(true);
 		ChoseRaceAndTrackButton.interactable = true;
 		CreateRacePanelTransform.gameObject.SetActive(show);

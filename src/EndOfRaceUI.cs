@@ -50,6 +50,7 @@ public class EndOfRaceUI : MonoBehaviour
 
     private bool _isShowing;
     private bool _hasUpdatedFastestLapTime;
+    private Coroutine _updateMultiplayerResultsRoutine;
     private List<LeaderboardDataItem> _leaderboardDataItems;
 
     private void Start()
@@ -139,9 +140,8 @@ public class EndOfRaceUI : MonoBehaviour
 
                 case DirtTrackinConstants.RaceMode.MultiPlayer:
                     DisableMultiplayerGridsContent();
-                    // The coroutine loops while _isShowing is true, so hiding this screen ends it
-                    // after its current wait.
-                    StartCoroutine(UpdateMultiplayerResults());
+                    // The coroutine loops while _isShowing is true; hiding this screen stops it.
+                    _updateMultiplayerResultsRoutine = StartCoroutine(UpdateMultiplayerResults());
                     MultiPlayerEndOfRaceUI.gameObject.SetActive(true);
                     LeaderboardTitleText.text = string.Format("{0} - {1} Leaderboard", RaceHelpers.BeautifyCarType(), RaceHelpers.BeautifyTrackName(ApplicationManager.Instance.ChosenRaceTrack.ToString()));
                     break;
@@ -151,6 +151,10 @@ public class EndOfRaceUI : MonoBehaviour
         {
             // Cleared so the next showing can submit its fastest lap again.
             _hasUpdatedFastestLapTime = false;
+            if (_updateMultiplayerResultsRoutine != null)
+            {
+                StopCoroutine(_updateMultiplayerResultsRoutine);
+            }
             TurnOffLeaderboardItems();
         }
     }

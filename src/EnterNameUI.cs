@@ -15,8 +15,6 @@ public class EnterNameUI : MonoBehaviour
 	public InputField NameInputField;
 
 	void OnEnable() {
-		// This listener is never removed in OnDisable, so each enable adds another one. The
-		// handler is idempotent, so the extra calls only repeat the same check.
 		NameInputField.onValueChange.AddListener(OnNameChange);
 		CloseUIButton.onClick.AddListener(CloseEnterNameUI);
 		SetNameButton.onClick.AddListener(OnClickSetNameButton);
@@ -36,6 +34,7 @@ public class EnterNameUI : MonoBehaviour
 	}
 
 	void OnDisable() {
+		NameInputField.onValueChange.RemoveListener(OnNameChange);
 		CloseUIButton.onClick.RemoveListener(CloseEnterNameUI);
 		SetNameButton.onClick.RemoveListener(OnClickSetNameButton);
 		SetNameTextButton.onClick.RemoveListener(OnClickSetNameButton);

@@ -97,7 +97,7 @@ public class FadeInOut : MonoBehaviour
             this.ImageToFade = this.GetComponent<Image>();
         }
 
-        // Animation only happens if this object has a Selectable such as a Button.
+        // A Selectable such as a Button animates only while interactable, unless the flag is set.
         this._selectableComponent = this.GetComponent<Selectable>();
 
         // Record first color of image.
@@ -112,9 +112,9 @@ public class FadeInOut : MonoBehaviour
     /// </summary>
     void Update()
     {
-        // Both a Selectable and the AnimateIfNotInterectable flag are required; otherwise the
-        // image is left untouched.
-        if(this._selectableComponent == null || !this.AnimateIfNotInterectable)
+        // A control that cannot be pressed is left untouched unless AnimateIfNotInterectable is
+        // set; a plain image always animates.
+        if(this._selectableComponent != null && !this._selectableComponent.interactable && !this.AnimateIfNotInterectable)
         {
             return;
         }
@@ -131,8 +131,7 @@ public class FadeInOut : MonoBehaviour
                 newAlpha = Mathf.Lerp(this.MinAlpha, this.MaxAlpha, this._elapsedTimeFadingIn / this.TimeToFadeIn);
                 if(this._elapsedTimeFadingIn > this.TimeToFadeIn)
                 {
-                    // Without Loop the state becomes None, after which the next frame sets alpha
-                    // to 1.
+                    // Without Loop the state becomes None, which keeps the last alpha.
                     this.ResetState(this.Loop ? FadeType.FadeOut : FadeType.None);
                 }
                 break;
@@ -145,6 +144,8 @@ public class FadeInOut : MonoBehaviour
                     this.ResetState(this.Loop ? FadeType.FadeIn : FadeType.None);
                 }
                 break;
+            case FadeType.None:
+                return;
         }
 
         // Only alpha changes; the colour captured in Start is reapplied each frame.

@@ -27,7 +27,7 @@ public class HUDFPS : MonoBehaviour
         _timeleft -= Time.deltaTime;
         // Each frame adds its instantaneous FPS scaled by timeScale; at timeScale 0 every sample
         // is 0.
-        _accum += Time.timeScale / Time.deltaTime;
+        _accum += Time.timeScale / Time.unscaledDeltaTime;
         ++_frames;
 
         if (_timeleft <= 0d)

@@ -151,9 +151,9 @@ public class LoginManager : MonoBehaviour
             // Asks for a name after a successful Facebook login.
             UIController.Instance.EnterNameUIInstance.Show(true, true);
 			
-			// Sets the current mode on ApplicationManager, not the profile's saved
-			// LastLoggedInModeType.
+			// Sets the current mode on ApplicationManager and the profile's saved LastLoggedInModeType.
 			ApplicationManager.Instance.CurrentLoggedInMode = DirtTrackinConstants.LastLoggedInMode.Facebook;
+            MyPlayer.Instance.RacerProfileInstance.LastLoggedInModeType = DirtTrackinConstants.LastLoggedInMode.Facebook;
             MyPlayer.Instance.RacerProfileInstance.SaveDataInPrefs();
 			
             PhotonNetworkManager.Instance.ConnectToPhotonWithFacebook();

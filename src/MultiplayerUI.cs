@@ -45,8 +45,8 @@ public class MultiplayerUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Listeners are added on every enable and never removed here, so enabling the object twice
-    /// makes each click fire its handler twice.
+    /// Listeners are added on every enable and removed in OnDisable, so each click fires its
+    /// handler once.
     /// </summary>
     void OnEnable()
     {
@@ -55,6 +55,15 @@ public class MultiplayerUI : MonoBehaviour
         CreateQuickRaceButton.onClick.AddListener(CreateQuickRace);
         JoinPrivateRaceButton.onClick.AddListener(JoinPrivateRace);
         CreatePrivateRaceButton.onClick.AddListener(CreatePrivateRace);
+    }
+
+    void OnDisable()
+    {
+        GoToLobbyButton.onClick.RemoveListener(GoToLobby);
+        JoinRandomRaceButton.onClick.RemoveListener(JoinRandomRace);
+        CreateQuickRaceButton.onClick.RemoveListener(CreateQuickRace);
+        JoinPrivateRaceButton.onClick.RemoveListener(JoinPrivateRace);
+        CreatePrivateRaceButton.onClick.RemoveListener(CreatePrivateRace);
     }
 
     void Update()

@@ -99,6 +99,7 @@ public class NotificationManager : MonoBehaviour
             {
                 MessageTextUI.text = string.Empty;
                 _isShowingMessage = false;
+                _elapsedTime = 0f;
             }
         }
 

@@ -21,6 +21,7 @@ public class OpponentCarController : MonoBehaviour
     public void OnEnable()
     {
         _namePlateTextMesh.text = string.Empty;
+        _namePlateTextMesh.gameObject.SetActive(true);
     }
 
     public void Update()
@@ -79,6 +80,7 @@ public class OpponentCarController : MonoBehaviour
             if (RacerProfileInstance == null)
             {
                 Debug.LogError(string.Format("Racer profile is null on {0}", name));
+                return;
             }
 
             else

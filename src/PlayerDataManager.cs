@@ -264,13 +264,16 @@ public class PlayerDataManager : MonoBehaviour
     private void OnGetTitleDataSuccess(GetTitleDataResult getTitleDataResult)
     {
         // Every title-data key except the two version keys is treated as a series id mapped to its
-        // name.
+        // name; the app is checked against the version key of its own platform.
         CareerModeManager.Instance.SeriesNames = new Dictionary<string, string>();
 
         foreach (var pair in getTitleDataResult.Data)
         {
             if (pair.Key == "ANDROID_VERSION" || pair.Key == "IOS_VERSION")
-                CheckVersion(getTitleDataResult.Data["ANDROID_VERSION"]);
+            {
+                if (pair.Key == (Application.platform == RuntimePlatform.IPhonePlayer ? "IOS_VERSION" : "ANDROID_VERSION"))
+                    CheckVersion(pair.Value);
+            }
             else
                 CareerModeManager.Instance.SeriesNames.Add(pair.Key, pair.Value);
         }

@@ -74,8 +74,14 @@ public class SettingsUI : MonoBehaviour
     {
         if(_isShown)
         {
-            FacebookSignInButton.interactable = !FB.IsLoggedIn;
-            FacebookSignInButton.gameObject.SetActive(!FB.IsLoggedIn);
+            // Follows the same rule as ShowSettingsUI; a pressed button stays locked while its
+            // login is pending.
+            bool shouldSetActive = !FB.IsLoggedIn && BrireZo.DirtTrackin.Player.Instance == null;
+            if (FacebookSignInButton.gameObject.activeSelf != shouldSetActive)
+            {
+                FacebookSignInButton.interactable = shouldSetActive;
+                FacebookSignInButton.gameObject.SetActive(shouldSetActive);
+            }
             PlayerNameText.text = MyPlayer.Instance.RacerProfileInstance.PlayerUserName;   
         }
     }
@@ -127,9 +133,10 @@ public class SettingsUI : MonoBehaviour
         // A zero delay still defers the sign-out button change until the coroutine first runs.
         StartCoroutine(WaitAndSetFacebookButtonState(FB.IsLoggedIn && state && BrireZo.DirtTrackin.Player.Instance == null, 0.0f));
 
+        // Outside a race the top HUD hides while the menu is open and comes back when it closes.
         if(BrireZo.DirtTrackin.Player.Instance == null)
         {
-            UIController.Instance.TopHUDUIInstance.ShowTopHUD(false);
+            UIController.Instance.TopHUDUIInstance.ShowTopHUD(!state);
         }
     }
 

@@ -98,7 +98,7 @@ public class TextFadeInOut : MonoBehaviour
             this.TextToFade = this.GetComponent<Text>();
         }
 
-        // Animation only happens if this object has a Selectable such as a Button.
+        // A Selectable such as a Button animates only while interactable, unless the flag is set.
         this._selectableComponent = this.GetComponent<Selectable>();
 
         // Record first color of image.
@@ -113,9 +113,9 @@ public class TextFadeInOut : MonoBehaviour
     /// </summary>
     void Update()
     {
-        // Both a Selectable and the AnimateIfNotInterectable flag are required; otherwise the text
-        // is left untouched.
-        if (this._selectableComponent == null || !this.AnimateIfNotInterectable)
+        // A control that cannot be pressed is left untouched unless AnimateIfNotInterectable is
+        // set; a plain text always animates.
+        if (this._selectableComponent != null && !this._selectableComponent.interactable && !this.AnimateIfNotInterectable)
         {
             return;
         }
@@ -132,8 +132,7 @@ public class TextFadeInOut : MonoBehaviour
                 newAlpha = Mathf.Lerp(this.MinAlpha, this.MaxAlpha, this._elapsedTimeFadingIn / this.TimeToFadeIn);
                 if (this._elapsedTimeFadingIn > this.TimeToFadeIn)
                 {
-                    // Without Loop the state becomes None, after which the next frame sets alpha
-                    // to 1.
+                    // Without Loop the state becomes None, which keeps the last alpha.
                     this.ResetState(this.Loop ? FadeType.FadeOut : FadeType.None);
                 }
                 break;
@@ -146,6 +145,8 @@ public class TextFadeInOut : MonoBehaviour
                     this.ResetState(this.Loop ? FadeType.FadeIn : FadeType.None);
                 }
                 break;
+            case FadeType.None:
+                return;
         }
 
         // Only alpha changes; the colour captured in Start is reapplied each frame.

@@ -113,6 +113,7 @@ namespace UnityEngine
         public static void Step()
         {
             FrameCount++;
+            Time.unscaledDeltaTime = FrameDelta;
             Time.deltaTime = FrameDelta * Time.timeScale;
             Time.time += Time.deltaTime;
             Input.BeginFrame();

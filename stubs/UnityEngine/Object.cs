@@ -131,6 +131,8 @@ namespace UnityEngine
             }
         }
 
+        public bool activeSelf => activeSelfFlag;
+
         public bool activeInHierarchy => inScene && !destroyed && ActiveChain;
 
         public void SetActive(bool value)
@@ -275,9 +277,6 @@ namespace UnityEngine
             get => gameObjectRef.name;
             set => gameObjectRef.name = value;
         }
-
-        /// <summary>Unity 4's shortcut to the Rigidbody of this object.</summary>
-        public Rigidbody rigidbody => GetComponent<Rigidbody>();
 
         /// <summary>Engine components set what a saved scene has for them before the field fill.</summary>
         internal virtual void FillDefaults()

@@ -12,6 +12,7 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
@@ -19,6 +20,7 @@ namespace UnityEngine
         {
             time = 0f;
             deltaTime = 0f;
+            unscaledDeltaTime = 0f;
             timeScale = 1f;
         }
     }

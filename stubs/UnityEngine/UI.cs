@@ -192,7 +192,7 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>Setting fires onValueChanged on a change; in a group without switch-off the last one stays on.</summary>
+        /// <summary>Setting fires onValueChanged on a change; in a group without switch-off the last one stays on, firing nothing.</summary>
         public bool isOn
         {
             get => m_IsOn;
@@ -211,7 +211,10 @@ namespace UnityEngine.UI
                         m_Group.NotifyToggleOn(this);
                     }
                 }
-                onValueChanged.Invoke(m_IsOn);
+                if (m_IsOn == value)
+                {
+                    onValueChanged.Invoke(m_IsOn);
+                }
             }
         }
 

@@ -15,10 +15,11 @@ public class AppTests
     {
         string titleData = Path.Combine(AppContext.BaseDirectory, "PlayFab", "TitleData.json");
         string saved = File.ReadAllText(titleData);
-        void SetServerVersion(string version)
+        void SetServerVersion(string version, string key = "ANDROID_VERSION")
         {
             var data = JsonSerializer.Deserialize<Dictionary<string, string>>(saved);
-            data["ANDROID_VERSION"] = version;
+            data.Remove("ANDROID_VERSION");
+            data[key] = version;
             File.WriteAllText(titleData, JsonSerializer.Serialize(data));
         }
         try
@@ -40,6 +41,16 @@ public class AppTests
                 Assert.False(game.IsShown("HotLapsButton"));
                 game.Click("DownloadButton");
                 Assert.Contains("[open url] market://details?id=", game.Log);
+            }
+
+            // Only the iOS version on the server: this device is no iPhone, so nothing is compared.
+            SetServerVersion("9.0.0", "IOS_VERSION");
+            using (var game = new GameRun())
+            {
+                game.SignInAsGuest();
+                game.Wait(1f);
+                Assert.False(game.IsShown("AppUpdateRequiredBg"));
+                Assert.Equal(JsonSerializer.Deserialize<Dictionary<string, string>>(saved).Count - 1, CareerModeManager.Instance.SeriesNames.Count);
             }
         }
         finally
@@ -247,6 +258,29 @@ public class AppTests
             game.Frames(1);
             game.Click("StartRaceButton");
             game.WaitUntil(() => game.IsShown("IsReadyToRaceText") && game.Text("IsReadyToRaceText") == "Ready", 2, "the player ready");
+        }
+    }
+
+    [Fact]
+    public void TypingStartedAgainAfterAResetTypesOnlyTheNewTextAndAFadeThatDoesNotLoopEndsAtItsLowestAlpha()
+    {
+        using (var game = new GameRun())
+        {
+            Text typed = new GameObject("Typed").AddComponent<Text>();
+            AutoTextTyper.Instance.SetText(typed, "Please hold - loading FLOODPLAINS SPEEDWAY...");
+            game.Wait(0.3f);
+            AutoTextTyper.Instance.ResetText(typed);
+            AutoTextTyper.Instance.SetText(typed, "Waiting for players...");
+            game.Wait(3);
+            Assert.Equal("Waiting for players...", typed.text);
+
+            Image image = new GameObject("Faded").AddComponent<Image>();
+            FadeInOut fade = image.gameObject.AddComponent<FadeInOut>();
+            (fade.Loop, fade.FadeTypeMode, fade.MinAlpha) = (false, FadeInOut.FadeType.FadeOut, 0.2f);
+            game.Wait(0.5f);
+            Assert.InRange(image.color.a, 0.3f, 0.9f);
+            game.Wait(1.5f);
+            Assert.Equal(0.2f, image.color.a, 3);
         }
     }
 

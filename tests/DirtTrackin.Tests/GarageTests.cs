@@ -36,6 +36,9 @@ public class GarageTests
 
             game.Click("LateModelCarToggleButton");
             Assert.Equal("Choose a car skin", game.Text("TitleText"));
+            game.Click("DriverChoiceToggleButton");
+            Assert.Equal("Swipe to choose driver", game.Text("TitleText"));
+            game.Click("SkinChoiceToggleButton");
             game.Click("Skin3");
             game.Click("SpecialSkin1");
             Assert.True(game.IsShown("LockedSkinText"));

@@ -148,6 +148,15 @@ public class RaceTests
             game.Slide("LapsSlider", 12);
             Assert.Equal(12, race.laps);
             Assert.Equal("<color=#13FE00> 12</color> laps", game.Text("LapsText"));
+
+            // A car type picked in the garage shows on the race setup's toggles the next time.
+            game.Key(KeyCode.Escape);
+            game.Click("GarageButton");
+            game.Click("StreetStockToggleButton");
+            game.Click("GarageBackButton");
+            game.Click("SinglePlayerButton");
+            Assert.Equal(DirtTrackinConstants.CarType.StreetStock, ApplicationManager.Instance.CurrentCarType);
+            Assert.True(game.Find("StreetStock").GetComponent<UnityEngine.UI.Toggle>().isOn);
             ApplicationManager.Instance.SetNumberOfLaps(2);
             Assert.Equal(5, race.laps);
             ApplicationManager.Instance.SetNumberOfLaps(250);
@@ -170,6 +179,10 @@ public class RaceTests
             game.Wait(3);
             Assert.True(Vector3.Dot(body.velocity, Player.Instance.transform.forward) > 0f, "driving forward");
             game.Release("GasPedal");
+            game.Press("BreakPedal");
+            game.Frames(1);
+            Assert.Equal((1, 0f, 1f), (car.gearInput, car.motorInput, car.brakeInput));
+            game.Release("BreakPedal");
             game.WaitUntil(() => body.velocity.magnitude == 0f, 30, "the car to stop");
             Assert.Equal(0, car.gearInput);
             game.Press("BreakPedal");

@@ -66,6 +66,7 @@ public class SettingsTests
             game.Wait(2);
             game.Key(KeyCode.Escape);
             Assert.True(game.IsShown("SettingsPanel"));
+            Assert.False(game.IsShown("FacebookSignInButton"));
             Assert.Equal(0f, Time.timeScale);
             Vector3 paused = Player.Instance.transform.position;
             game.Wait(2);

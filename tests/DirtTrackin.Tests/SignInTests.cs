@@ -44,6 +44,17 @@ public class SignInTests
             Assert.Equal(FB.UserId, PhotonNetwork.AuthValues.UserId);
             Assert.Equal(DirtTrackinConstants.LastLoggedInMode.Facebook, MyPlayer.Instance.RacerProfileInstance.LastLoggedInModeType);
             Assert.False(game.IsShown("GuestLoginButton"));
+
+            // Signed out in settings, then back from a pause: the game signs in to Facebook again and saves it as the mode to resume.
+            game.SetName("Speedy");
+            game.Click("HotLapsButton");
+            game.Click("SettingsButton");
+            game.Click("FacebookSignOutButton");
+            Engine.Pause(true);
+            game.Frames(1);
+            Engine.Pause(false);
+            game.WaitUntil(() => FB.IsLoggedIn, 4, "the Facebook sign-in on resume");
+            Assert.Equal(DirtTrackinConstants.LastLoggedInMode.Facebook, MyPlayer.Instance.RacerProfileInstance.LastLoggedInModeType);
         }
     }
 

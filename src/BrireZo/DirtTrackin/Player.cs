@@ -161,7 +161,7 @@ namespace BrireZo.DirtTrackin
 
                     // A kinematic body with no interpolation is no longer moved by local physics.
                     GetComponent<Rigidbody>().isKinematic = true;
-                    rigidbody.interpolation = RigidbodyInterpolation.None;
+                    GetComponent<Rigidbody>().interpolation = RigidbodyInterpolation.None;
 
 
                     // if the irds place cars variable isn't set...
@@ -323,14 +323,15 @@ namespace BrireZo.DirtTrackin
             Debug.Log(string.Format("Lap time index: {0} @ {1} - from {2}", _currentLapNumber - 1, LapTimes[_currentLapNumber - 1], LapTimes.Length));
 
             _currentLapNumber++;
+            // get remaining laps, before the clamp: after the last lap it is -1, so the white flag
+            // and its notice are not raised again.
+            var remainingLaps = ApplicationManager.Instance.IrdsLevelLoadVariablesInstance.laps - _currentLapNumber;
             // Keeps the displayed lap within 1..laps. With 10 laps: after lap 8 it shows 9 (1
             // remaining, green, "2 to go"). After lap 9 it shows 10 (0 remaining, white). After
             // lap 10 it stays at 10.
             _currentLapNumber = Mathf.Clamp(_currentLapNumber, 1, ApplicationManager.Instance.IrdsLevelLoadVariablesInstance.laps);
             UIController.Instance.InRaceInstance.UpdateLapsText(_currentLapNumber, ApplicationManager.Instance.IrdsLevelLoadVariablesInstance.laps);
 
-            // get remaining laps.
-            var remainingLaps = ApplicationManager.Instance.IrdsLevelLoadVariablesInstance.laps - _currentLapNumber;
             if (remainingLaps == 0)
             {
                 FlagController.Instance.UpdateFlagState(FlagController.FlagState.White);
