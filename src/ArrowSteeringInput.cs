@@ -25,7 +25,7 @@ public class ArrowSteeringInput : CarInput
         // Static events, so every enabled instance receives every pedal and arrow press.
         GasPedal.OnGasPedalPress += SetPower;
         BreakPedal.OnBreakPedalPress += SetReversePower;
-        ArrowDirectionButton.OnRightDirectionPress += OnOnRightDirectionPress;
+        ArrowDirectionButton.OnRightDirectionPress += OnRightDirectionPress;
         ArrowDirectionButton.OnLeftDirectionPress += OnLeftDirectionPress;
     }
 
@@ -33,7 +33,7 @@ public class ArrowSteeringInput : CarInput
     {
         GasPedal.OnGasPedalPress -= SetPower;
         BreakPedal.OnBreakPedalPress -= SetReversePower;
-        ArrowDirectionButton.OnRightDirectionPress -= OnOnRightDirectionPress;
+        ArrowDirectionButton.OnRightDirectionPress -= OnRightDirectionPress;
         ArrowDirectionButton.OnLeftDirectionPress -= OnLeftDirectionPress;
     }
 
@@ -49,7 +49,7 @@ public class ArrowSteeringInput : CarInput
         }
     }
 
-    private void OnOnRightDirectionPress(float rightDirection)
+    private void OnRightDirectionPress(float rightDirection)
     {
         _clampedRightDirectionWithSensitivity = rightDirection;
         if (_clampedRightDirectionWithSensitivity > 1f)

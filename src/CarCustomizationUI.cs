@@ -174,7 +174,7 @@ public class CarCustomizationUI : MonoBehaviour
         LateModelGameObject.SetActive(false);
         StreetStockGameObject.SetActive(false);
 
-        var currentMaterial = RandomAICars.Instance.GetMaterial(MyPlayer.Instance.RacerProfileInstance).mainTexture;
+        var currentTexture = RandomAICars.Instance.GetMaterial(MyPlayer.Instance.RacerProfileInstance).mainTexture;
 
         // Set the material on the car type that is active.
         switch (_currentSelectedCarType)
@@ -187,7 +187,7 @@ public class CarCustomizationUI : MonoBehaviour
                 }
                 else
                 {
-                    PlayerLateModelMaterial.mainTexture = currentMaterial;
+                    PlayerLateModelMaterial.mainTexture = currentTexture;
 
 					MeshRenderer[] mrs = LateModelGameObject.GetComponentsInChildren<MeshRenderer>();
 
@@ -197,16 +197,16 @@ public class CarCustomizationUI : MonoBehaviour
 							{
 								Material[] materials = mr.materials;
 								
-								if(materials[i].GetTexture("_MainTex") == currentMaterial) {
+								if(materials[i].GetTexture("_MainTex") == currentTexture) {
 									Debug.Log("No need to replace texture cause they're the same already.");
 									continue;
 								}
 								
-								materials[i].SetTexture("_MainTex", currentMaterial);
+								materials[i].SetTexture("_MainTex", currentTexture);
 								materials[i].shader = UnlitTextureShader;
 								mr.materials = materials;
 								
-								Debug.LogWarning(string.Format("Body material texture now changed to {0} on {1}.", currentMaterial.name, LateModelGameObject.name));
+								Debug.LogWarning(string.Format("Body material texture now changed to {0} on {1}.", currentTexture.name, LateModelGameObject.name));
 							}
                     
                     DriverNameText.text = PlayerLateModelMaterial.mainTexture.name;
@@ -217,12 +217,12 @@ public class CarCustomizationUI : MonoBehaviour
                 break;
             case DirtTrackinConstants.CarType.Modified:
                 ModifiedGameObject.SetActive(true);
-                PlayerModifiedMaterial.mainTexture = currentMaterial;
+                PlayerModifiedMaterial.mainTexture = currentTexture;
                 DriverNameText.text = PlayerModifiedMaterial.mainTexture.name;
                 break;
             case DirtTrackinConstants.CarType.StreetStock:
                 StreetStockGameObject.SetActive(true);
-                PlayerStreetStockMaterial.mainTexture = currentMaterial;
+                PlayerStreetStockMaterial.mainTexture = currentTexture;
                 DriverNameText.text = PlayerStreetStockMaterial.mainTexture.name;
                 break;
         }

@@ -310,9 +310,9 @@ public class CareerStageData
     /// Ids must match the GetStageId format; an unknown id logs an error and falls back to the
     /// StreetStock_Easy roster.
     /// </summary>
-    private string[] GetDriversForSeries(string SeriesId)
+    private string[] GetDriversForSeries(string seriesId)
     {
-        switch (SeriesId)
+        switch (seriesId)
         {
             case "StreetStock_Easy":
                 return _streetStockEasy;
@@ -342,7 +342,7 @@ public class CareerStageData
                 return _lateModelHard;
 
             default:
-                    Debug.LogError(string.Format("Failed getting drivers for series {0}", SeriesId));
+                    Debug.LogError(string.Format("Failed getting drivers for series {0}", seriesId));
 
                     return _streetStockEasy;
         }

@@ -141,8 +141,8 @@ public class CreateRaceUI : MonoBehaviour
 		var difficultyTextColor = ApplicationManager.Instance.AIDifficultyLevel == DirtTrackinConstants.AIDifficultyLevel.Insane ? "#FE7526" : "#13FE00";
 		// Argument 1 is the colour and argument 0 is the level name, so the order of the
 		// placeholders matters.
-		var microsoftsNewerEngine = "AI: <color={1}>{0}</color>";//hacky but meh
-		DifficultyText.text = String.Format(microsoftsNewerEngine, ApplicationManager.Instance.AIDifficultyLevel, difficultyTextColor);
+		var difficultyTextFormat = "AI: <color={1}>{0}</color>";//hacky but meh
+		DifficultyText.text = String.Format(difficultyTextFormat, ApplicationManager.Instance.AIDifficultyLevel, difficultyTextColor);
 	}
 
 	public void ShowCreateRaceUI(bool show) {

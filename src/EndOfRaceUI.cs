@@ -132,7 +132,7 @@ public class EndOfRaceUI : MonoBehaviour
 
                 case DirtTrackinConstants.RaceMode.SinglePlayer:
                 case DirtTrackinConstants.RaceMode.CareerMode:
-                    UpdateSinglePlayerAndCarererModeRaceResults();
+                    UpdateSinglePlayerAndCareerModeRaceResults();
                     SinglePlayerEndOfRaceUI.gameObject.SetActive(true);
                     NextCareerRaceButton.gameObject.SetActive(ApplicationManager.Instance.RaceMode == DirtTrackinConstants.RaceMode.CareerMode);
                     CareerModePointsAnimator.SetBool(AnimatePointsKey, ApplicationManager.Instance.RaceMode == DirtTrackinConstants.RaceMode.CareerMode);
@@ -183,7 +183,7 @@ public class EndOfRaceUI : MonoBehaviour
     /// Career standings are updated from the driver order before the rows are filled; row i shows
     /// driver i, so the text arrays must hold every driver.
     /// </summary>
-    private void UpdateSinglePlayerAndCarererModeRaceResults()
+    private void UpdateSinglePlayerAndCareerModeRaceResults()
     {
         List<IRDSCarControllerAI> allDrivers = BrireZo.DirtTrackin.Player.Instance.AllDriversList;
         if (ApplicationManager.Instance.RaceMode == DirtTrackinConstants.RaceMode.CareerMode)

@@ -169,7 +169,7 @@ public class LateModelCustomization : MonoBehaviour
         }
         else
         {
-            GetComponent<BrireZo.DirtTrackin.Player>().SetCarVisuals2(racerProfile);
+            GetComponent<BrireZo.DirtTrackin.Player>().SetCarMaterial(racerProfile);
             Debug.LogWarning(string.Format("Player {0} does not have a custom skin and we're not in garage.", name));
         }
     }
@@ -249,14 +249,14 @@ public class LateModelCustomization : MonoBehaviour
                 {
                     // The modified array must be assigned back to mr.materials so the change
                     // reaches the renderer.
-                    var mRenderers = mr.materials;
-                    mRenderers[i].shader = CustomCarShader;
+                    var materials = mr.materials;
+                    materials[i].shader = CustomCarShader;
                     switch (currentColorChoice)
                     {
                         case CareerCarCustomizationUI.ColorChoice.BodyColor:
                             if (matName.Contains("PlayerLateModel"))
                             {
-                                mRenderers[i].SetColor("_BlueMask", selectedColor);
+                                materials[i].SetColor("_BlueMask", selectedColor);
                                 if (_isInGarage)
                                 {
                                     MyPlayer.Instance.RacerProfileInstance.CustomisationCarBodyColor = selectedColor;
@@ -271,8 +271,8 @@ public class LateModelCustomization : MonoBehaviour
                             {
                                 // The skirt colour sets both red and green masks on body materials
                                 // only. Wheel materials are left alone.
-                                mRenderers[i].SetColor("_RedMask", selectedColor);
-                                mRenderers[i].SetColor("_GreenMask", selectedColor);
+                                materials[i].SetColor("_RedMask", selectedColor);
+                                materials[i].SetColor("_GreenMask", selectedColor);
                                 if (_isInGarage)
                                 {
                                     MyPlayer.Instance.RacerProfileInstance.CustomisationCarSkirtColor = selectedColor;
@@ -282,7 +282,7 @@ public class LateModelCustomization : MonoBehaviour
                         case CareerCarCustomizationUI.ColorChoice.WheelCoverColor:
                             if (matName.Contains("PlayerLateModelWheels"))
                             {
-                                mRenderers[i].SetColor("_RedMask", selectedColor);
+                                materials[i].SetColor("_RedMask", selectedColor);
                                 if (_isInGarage)
                                 {
                                     MyPlayer.Instance.RacerProfileInstance.CustomisationCarWheelCoverColor = selectedColor;
@@ -290,7 +290,7 @@ public class LateModelCustomization : MonoBehaviour
                             }
                             break;
                     }
-                    mr.materials = mRenderers;
+                    mr.materials = materials;
                 }
             }
         }

@@ -46,7 +46,7 @@ public class NotificationManager : MonoBehaviour
         // centre.
         _textElementWidth = MessageTextUI.preferredWidth * 0.5f;
 
-        StartCoroutine(ShowNotifcationBanner(false));
+        StartCoroutine(ShowNotificationBanner(false));
     }
 
     public void Update()
@@ -85,7 +85,7 @@ public class NotificationManager : MonoBehaviour
         {
             if (!_isBannerShowing)
             {
-                StartCoroutine(ShowNotifcationBanner(true));
+                StartCoroutine(ShowNotificationBanner(true));
             }
 
             _elapsedTime += Time.deltaTime;
@@ -106,7 +106,7 @@ public class NotificationManager : MonoBehaviour
         // If we are showing the banner and the queue is empty, we need to fade it out
         if (_isBannerShowing && !_isShowingMessage && _messageQueue.Count <= 0)
         {
-            StartCoroutine(ShowNotifcationBanner(false));
+            StartCoroutine(ShowNotificationBanner(false));
         }
     }
 
@@ -114,7 +114,7 @@ public class NotificationManager : MonoBehaviour
     /// Fades the banner in or out over about one second in 20 steps of 0.05 s; the flag changes
     /// immediately, before the fade finishes.
     /// </summary>
-    private IEnumerator ShowNotifcationBanner(bool state)
+    private IEnumerator ShowNotificationBanner(bool state)
     {
         _isBannerShowing = state;
 

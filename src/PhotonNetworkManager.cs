@@ -339,7 +339,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour {
             }
         }
         else {
-            Debug.Log(String.Format("PNM.UpdUpdatePlayersInRoomStateate() - Player: {0} does not exist in current room list.", playerId));
+            Debug.Log(String.Format("PNM.UpdatePlayersInRoomState() - Player: {0} does not exist in current room list.", playerId));
         }
 
         CheckIfReadyToStartRace();

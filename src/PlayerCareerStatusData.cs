@@ -21,10 +21,10 @@ public class PlayerCareerStatusData
 	/// Serializes a PlayerCareerStatusData object to JSON string which is easily stored in PlayFab.
 	/// </summary>
 	/// <returns>The serialized JSON string.</returns>
-	/// <param name="careerStageData">Status.</param>
-	public static string SerializeToJson(PlayerCareerStatusData careerStageData)
+	/// <param name="playerCareerStatusData">Status.</param>
+	public static string SerializeToJson(PlayerCareerStatusData playerCareerStatusData)
 	{
-		string json = PlayFab.Json.JsonWrapper.SerializeObject(careerStageData, new PlayFabUnityTypesSerializationStrategy()).ToString();
+		string json = PlayFab.Json.JsonWrapper.SerializeObject(playerCareerStatusData, new PlayFabUnityTypesSerializationStrategy()).ToString();
 
 		return json;
 	}

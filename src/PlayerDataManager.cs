@@ -284,16 +284,16 @@ public class PlayerDataManager : MonoBehaviour
         Debug.LogWarning(string.Format("PlayerDatamanager.CheckVersion() Comparing: {0} with {1}.", text, DirtTrackinConstants.VersionNumber));
         // Compared part by part as versions; a server text that does not parse never forces the update.
         Version resultVersion;
-        bool result = Version.TryParse(text, out resultVersion);
-        Debug.Log(result ? string.Format("Success parse: {0}", resultVersion) : string.Format("Failed parsing {0}", text));
+        bool isResultVersionParsed = Version.TryParse(text, out resultVersion);
+        Debug.Log(isResultVersionParsed ? string.Format("Success parse: {0}", resultVersion) : string.Format("Failed parsing {0}", text));
 
         Version currentVersion;
-        bool result2 = Version.TryParse(DirtTrackinConstants.VersionNumber, out currentVersion);
-        Debug.Log(result2 ? string.Format("Success parse: {0}", currentVersion) : string.Format("Failed parsing {0}", DirtTrackinConstants.VersionNumber));
+        bool isCurrentVersionParsed = Version.TryParse(DirtTrackinConstants.VersionNumber, out currentVersion);
+        Debug.Log(isCurrentVersionParsed ? string.Format("Success parse: {0}", currentVersion) : string.Format("Failed parsing {0}", DirtTrackinConstants.VersionNumber));
 
         // An equal or newer local version returns without changing the screen; only a lower one
         // forces the update screen.
-        if (!result || currentVersion >= resultVersion)
+        if (!isResultVersionParsed || currentVersion >= resultVersion)
         {
             return;
         }

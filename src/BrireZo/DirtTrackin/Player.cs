@@ -391,13 +391,13 @@ namespace BrireZo.DirtTrackin
             }
             else
             {
-                SetCarVisuals2(racerProfile);
+                SetCarMaterial(racerProfile);
             }
         }
 
-        public void SetCarVisuals2(RacerProfile racerProfile)
+        public void SetCarMaterial(RacerProfile racerProfile)
         {
-            Debug.Log(string.Format("Set Car Visuals 2 for {0}", racerProfile));
+            Debug.Log(string.Format("Set car material for {0}", racerProfile));
             Material material = RandomAICars.Instance.GetMaterial(racerProfile);
 
             if (material == null)
