@@ -289,7 +289,7 @@ public class ApplicationManager : MonoBehaviour
     {
         NumberOfLaps = numberOfLaps;
         // minimum 5 laps / maximum 100 laps
-        NumberOfLaps = Mathf.Clamp(NumberOfLaps, 5, 100);
+        NumberOfLaps = Mathf.Clamp(NumberOfLaps, DirtTrackinConstants.MINIMUM_NUMBER_OF_LAPS, DirtTrackinConstants.MAXIMUM_NUMBER_OF_LAPS);
         IrdsLevelLoadVariablesInstance.laps = NumberOfLaps;
         Debug.Log(string.Format("ApplicationManager.SetNumberOfLaps() - Laps #: {0}", NumberOfLaps));
         // save as preferred number of laps for this device

@@ -275,7 +275,7 @@ public class CarCustomizationUI : MonoBehaviour
 	{
 		MyPlayer.Instance.RacerProfileInstance.SaveDataInPrefs();
 
-		UnityEngine.Application.LoadLevel("EmptyScene");
+		UnityEngine.Application.LoadLevel(DirtTrackinConstants.EMPTY_SCENE);
 		UIController.Instance.CurrentUIScreen = UIController.UIScreen.MainMenu;
 	}
 }

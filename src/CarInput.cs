@@ -79,48 +79,48 @@ public class CarInput : MonoBehaviour {
 
         float angularSpeed = _rigidbody.angularVelocity.magnitude;
 
-        // Squared speeds are compared with 0.2, so the threshold is about 0.45 m/s.
+        // Squared speeds are compared with MIN_SPEED (0.2), so the threshold is about 0.45 m/s.
         float speed = forwardSpeed * forwardSpeed;
         float yawSpeed = sideSpeed * sideSpeed;
 
         // Stopped with no gas selects neutral; the checks below may override it in the same frame.
-        if (speed < 0.2f && Mathf.Approximately(PowerValue, 0f))
+        if (speed < DirtTrackinConstants.MIN_SPEED && Mathf.Approximately(PowerValue, 0f))
         {
-            _edysCarControl.gearInput = 0;
+            _edysCarControl.gearInput = DirtTrackinConstants.NEUTRAL_GEAR;
         }
 
-        if (speed < 0.2f)
+        if (speed < DirtTrackinConstants.MIN_SPEED)
         {
             if (ReverseValue > 0f)
             {
-                _edysCarControl.gearInput = -1;
+                _edysCarControl.gearInput = DirtTrackinConstants.REVERSE_GEAR;
             }
 
             // Assigned last, so from a standstill gas wins over brake.
             if (PowerValue > 0f)
             {
-                _edysCarControl.gearInput = 1;
+                _edysCarControl.gearInput = DirtTrackinConstants.FORWARD_GEAR;
             }
         }
-        else if (yawSpeed < 0.2f && angularSpeed < 0.2f)
+        else if (yawSpeed < DirtTrackinConstants.MIN_SPEED && angularSpeed < DirtTrackinConstants.MIN_SPEED)
         {
-            if ((forwardSpeed > 0f && _edysCarControl.gearInput <= 0 && PowerValue > 0f) ||
+            if ((forwardSpeed > 0f && _edysCarControl.gearInput <= DirtTrackinConstants.NEUTRAL_GEAR && PowerValue > 0f) ||
                 ReverseValue > 0f)
             {
-                _edysCarControl.gearInput = 1;
+                _edysCarControl.gearInput = DirtTrackinConstants.FORWARD_GEAR;
             }
 
             // Only a car rolling backwards goes into reverse, so braking while moving forward
             // keeps the gear at 1 and brakes.
-            if (forwardSpeed < 0f && _edysCarControl.gearInput >= 0 && (PowerValue > 0f || ReverseValue > 0f))
+            if (forwardSpeed < 0f && _edysCarControl.gearInput >= DirtTrackinConstants.NEUTRAL_GEAR && (PowerValue > 0f || ReverseValue > 0f))
             {
-                _edysCarControl.gearInput = -1;
+                _edysCarControl.gearInput = DirtTrackinConstants.REVERSE_GEAR;
             }
         }
 
         // In reverse the pedals swap roles, brake driving and gas braking; the handbrake is
         // cleared only in forward.
-        if (_edysCarControl.gearInput < 0)
+        if (_edysCarControl.gearInput < DirtTrackinConstants.NEUTRAL_GEAR)
         {
             _edysCarControl.motorInput = ReverseValue;
             _edysCarControl.brakeInput = PowerValue;

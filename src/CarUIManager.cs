@@ -47,9 +47,9 @@ public class CarUIManager : MonoBehaviour
 
 	private void SetCameraFromPrefs()
 	{
-		if(PlayerPrefs.HasKey("PreferredCameraChoice"))
+		if(PlayerPrefs.HasKey(DirtTrackinConstants.PREFERRED_CAMERA_CHOICE))
 		{
-			_currentCameraView = PlayerPrefs.GetInt("PreferredCameraChoice");
+			_currentCameraView = PlayerPrefs.GetInt(DirtTrackinConstants.PREFERRED_CAMERA_CHOICE);
 			Debug.Log("Found preferred camera value. Set initial camera view.");
 		}
 		else
@@ -71,7 +71,7 @@ public class CarUIManager : MonoBehaviour
 		_currentCameraView++;//with array of 5 this will move through 0,1,2,3,4, 0, 1 ......
 		_currentCameraView %= cameraViews.Length; //will assure to go back to index 0
 
-		PlayerPrefs.SetInt("PreferredCameraChoice", _currentCameraView);
+		PlayerPrefs.SetInt(DirtTrackinConstants.PREFERRED_CAMERA_CHOICE, _currentCameraView);
 		
 		SetCameraView();
     }

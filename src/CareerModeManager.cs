@@ -217,17 +217,17 @@ public class CareerModeManager : MonoBehaviour
     /// </summary>
     public DirtTrackinConstants.CarType GetCurrentCarType()
     {
-        if (PlayerCareerStatusDataInstance.SeriesId.Contains("LateModel"))
+        if (PlayerCareerStatusDataInstance.SeriesId.Contains(DirtTrackinConstants.LATE_MODEL))
         {
             return DirtTrackinConstants.CarType.LateModel;
         }
 
-		if (PlayerCareerStatusDataInstance.SeriesId.Contains("Modified"))
+		if (PlayerCareerStatusDataInstance.SeriesId.Contains(DirtTrackinConstants.MODIFIED))
         {
             return DirtTrackinConstants.CarType.Modified;
         }
 
-		if (PlayerCareerStatusDataInstance.SeriesId.Contains("StreetStock"))
+		if (PlayerCareerStatusDataInstance.SeriesId.Contains(DirtTrackinConstants.STREETSTOCK))
         {
             return DirtTrackinConstants.CarType.StreetStock;
         }
@@ -292,7 +292,7 @@ public class CareerModeManager : MonoBehaviour
         int position = 0;
         foreach (KeyValuePair<string, int> p in sortedData)
         {
-            if (p.Key.Contains("(Player)"))
+            if (p.Key.Contains(DirtTrackinConstants.PlayerTag))
             {
                 Debug.Log(string.Format("Player tag found. Will place player in position {0}",
                                         position));
@@ -317,7 +317,7 @@ public class CareerModeManager : MonoBehaviour
 	/// </summary>
 	private void CheckIfCompletedCareerMode(Dictionary<string, PlayFab.ClientModels.UserDataRecord> data)
     {
-        if (data.ContainsKey("CompletedCareerModeKey"))
+        if (data.ContainsKey(DirtTrackinConstants.CompletedCareerMode))
         {
             HasCompletedCareerMode = true;
 
@@ -331,9 +331,9 @@ public class CareerModeManager : MonoBehaviour
 
 	private void SeekAndSetYourCareerStatus(Dictionary<string, PlayFab.ClientModels.UserDataRecord> data)
 	{
-		if (data != null && data.ContainsKey("CareerStatusDataKey"))
+		if (data != null && data.ContainsKey(DirtTrackinConstants.CareerStatusDataKey))
 		{
-			PlayerCareerStatusDataInstance = PlayerCareerStatusData.DeserializeFromJson(data["CareerStatusDataKey"].Value);
+			PlayerCareerStatusDataInstance = PlayerCareerStatusData.DeserializeFromJson(data[DirtTrackinConstants.CareerStatusDataKey].Value);
 
 			Debug.Log(string.Format("PlayerCareerStatusData data found - {0}", PlayerCareerStatusDataInstance.ToString()));
 		}

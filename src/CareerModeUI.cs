@@ -76,7 +76,7 @@ public class CareerModeUI : MonoBehaviour {
 
         // Every career race runs 15 laps; car, track and difficulty are copied from the career
         // state before the level loads.
-        ApplicationManager.Instance.SetNumberOfLaps(15);
+        ApplicationManager.Instance.SetNumberOfLaps(DirtTrackinConstants.NumberOfLapsPerCareerRace);
         ApplicationManager.Instance.CurrentCarType = CareerModeManager.Instance.GetCurrentCarType();
         ApplicationManager.Instance.ChosenRaceTrack = CareerModeManager.Instance.GetCurrentRaceTrack();
         ApplicationManager.Instance.SetAIDifficulty(CareerModeManager.Instance.GetCurrentAIDifficulty());
@@ -129,7 +129,7 @@ public class CareerModeUI : MonoBehaviour {
             NextRaceButtonImage.sprite = UIController.Instance.GetTrackIcon(CareerModeManager.Instance.GetCurrentRaceTrack());
             // The stored series index starts at zero and is held as a string, so "0" shows as
             // "1/20"; a non-number would throw here.
-            CurrentWeekText.text = string.Format("{0}/{1}", (int.Parse(CareerModeManager.Instance.PlayerCareerStatusDataInstance.RaceSeriesIndex) + 1), 20);
+            CurrentWeekText.text = string.Format("{0}/{1}", (int.Parse(CareerModeManager.Instance.PlayerCareerStatusDataInstance.RaceSeriesIndex) + 1), DirtTrackinConstants.RACE_COUNT_IN_SERIES);
             CurrentStageText.text = string.Format("Series: {0} - {1}", CareerModeManager.Instance.GetSeriesName(CareerModeManager.Instance.PlayerCareerStatusDataInstance.SeriesId), CareerModeManager.Instance.GetCurrentAIDifficulty());
             SeriesIconImage.sprite = GetSpriteForSeriesDifficulty(CareerModeManager.Instance.PlayerCareerStatusDataInstance.SeriesId);
 
@@ -144,9 +144,9 @@ public class CareerModeUI : MonoBehaviour {
                     KeyValuePair<string, int> driverNameAndScore = orderedDriversNames.ElementAt(loop);
                     // The player is marked by "(Player)" in the key; the tag is removed for
                     // display but still decides the colour.
-                    string driverName = driverNameAndScore.Key.Replace("(Player)", string.Empty);
+                    string driverName = driverNameAndScore.Key.Replace(DirtTrackinConstants.PlayerTag, string.Empty);
                     
-                    if (driverNameAndScore.Key.Contains("(Player)"))
+                    if (driverNameAndScore.Key.Contains(DirtTrackinConstants.PlayerTag))
                     {
                         CareerModePositions[loop].DriverNameText.color = PlayerTextColor;
                         CareerModePositions[loop].DriverPointsText.color = PlayerTextColor;

@@ -279,7 +279,7 @@ public class CreateRaceUI : MonoBehaviour
 		var nrLaps = Mathf.CeilToInt(LapsSlider.value);
 		if (UIController.Instance.CurrentUIScreen == UIController.UIScreen.CreateQuickRaceMenu){
 			// The quick race menu always uses 12 laps and ignores the slider.
-			nrLaps = 12;
+			nrLaps = DirtTrackinConstants.DEFAULT_NUMBER_OF_LAPS_MULTIPLAYER;
 		}
 
 		ApplicationManager.Instance.LoadLevelToStartRace(nrLaps);

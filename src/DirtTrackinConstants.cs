@@ -34,8 +34,7 @@ public class DirtTrackinConstants
 	/// </summary>
 	public const int DEFAULT_NUMBER_OF_LAPS = 15;
     /// <summary>
-    /// SetNumberOfLaps clamps with the literals 5 and 100, so these constants and those literals
-    /// must be kept in step.
+    /// SetNumberOfLaps clamps the lap count between these two.
     /// </summary>
     public const int MINIMUM_NUMBER_OF_LAPS = 5;
     public const int MAXIMUM_NUMBER_OF_LAPS = 100;

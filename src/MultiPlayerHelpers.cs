@@ -31,14 +31,14 @@ public class MultiPlayerHelpers : MonoBehaviour
 
     public static int GetNumberOfLaps(RacingRoom roomToJoin)
     {
-        if (roomToJoin.CustomRoomProperties.ContainsKey("NumberOfLaps"))
+        if (roomToJoin.CustomRoomProperties.ContainsKey(DirtTrackinConstants.NUMBER_OF_LAPS_KEY))
         {
             // The direct cast throws if the property is stored as any type other than a boxed int.
-            int number = (int)roomToJoin.CustomRoomProperties["NumberOfLaps"];
+            int number = (int)roomToJoin.CustomRoomProperties[DirtTrackinConstants.NUMBER_OF_LAPS_KEY];
             return number;
         }
 
         // Rooms without a lap count get 15 laps.
-        return 15;
+        return DirtTrackinConstants.DEFAULT_NUMBER_OF_LAPS;
     }
 }

@@ -156,18 +156,18 @@ public class PhotonNetworkManager : Photon.PunBehaviour {
 
     public void CreateRaceRoom() {
 
-        Hashtable customRoomProps = new Hashtable { { "TrackName", ApplicationManager.Instance.ChosenRaceTrack }, { "CarCategory", ApplicationManager.Instance.CurrentCarType }, {"NumberOfLaps", ApplicationManager.Instance.NumberOfLaps} };
+        Hashtable customRoomProps = new Hashtable { { DirtTrackinConstants.TRACK_ID, ApplicationManager.Instance.ChosenRaceTrack }, { DirtTrackinConstants.CAR_CATEGORY, ApplicationManager.Instance.CurrentCarType }, {DirtTrackinConstants.NUMBER_OF_LAPS_KEY, ApplicationManager.Instance.NumberOfLaps} };
         if (ApplicationManager.Instance.IsPrivateRace) {
-            customRoomProps.Add("RoomPassword", ApplicationManager.Instance.PrivateRacePassword);
-            customRoomProps.Add("TrackFriendlyName", ApplicationManager.Instance.PrivateRaceName);
+            customRoomProps.Add(DirtTrackinConstants.PASSWORD_KEY, ApplicationManager.Instance.PrivateRacePassword);
+            customRoomProps.Add(DirtTrackinConstants.TRACK_FRIENDLY_NAME_KEY, ApplicationManager.Instance.PrivateRaceName);
         }
 
         RoomOptions roomOptions = new RoomOptions {
                                                       isOpen = true,
                                                       isVisible = true,
                                                       customRoomProperties = customRoomProps,
-                                                      maxPlayers = 8,
-                                                      customRoomPropertiesForLobby = new[] { "TrackName", "CarCategory", "RoomPassword", "NumberOfLaps", "TrackFriendlyName" }
+                                                      maxPlayers = DirtTrackinConstants.NUMBER_OF_PLAYERS,
+                                                      customRoomPropertiesForLobby = new[] { DirtTrackinConstants.TRACK_ID, DirtTrackinConstants.CAR_CATEGORY, DirtTrackinConstants.PASSWORD_KEY, DirtTrackinConstants.NUMBER_OF_LAPS_KEY, DirtTrackinConstants.TRACK_FRIENDLY_NAME_KEY }
                                                   };
 
         RaceRoomToCreate = MultiPlayerHelpers.GetRaceRoomName();
@@ -354,7 +354,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour {
     }
 
     private void CheckIfReadyToStartRace() {
-        if (PlayersInRoom.Count < 2 || !PhotonNetwork.isMasterClient) {
+        if (PlayersInRoom.Count < DirtTrackinConstants.MINIMUM_NUMBER_OF_PLAYERS || !PhotonNetwork.isMasterClient) {
             if (PhotonNetwork.room == null) {
 #pragma warning disable 618
                 Debug.LogWarning(String.Format("PNM.UpdatePlayersInRoomState() - Photon Room is null - return"));
@@ -632,7 +632,7 @@ public class PhotonNetworkManager : Photon.PunBehaviour {
         yield return new WaitForSeconds(4f);
 
         MyPlayer.Instance.RacerProfileInstance.ResetData();   //Reset data so that if player goes back to Singleplayer Prefs, we re-use this running car
-        Application.LoadLevel("EmptyScene"); //clean scene
+        Application.LoadLevel(DirtTrackinConstants.EMPTY_SCENE); //clean scene
         UIController.Instance.CurrentUIScreen = UIController.UIScreen.MultiplayerOptionsMenu;
     }
     #endregion

@@ -269,9 +269,9 @@ public class PlayerDataManager : MonoBehaviour
 
         foreach (var pair in getTitleDataResult.Data)
         {
-            if (pair.Key == "ANDROID_VERSION" || pair.Key == "IOS_VERSION")
+            if (pair.Key == DirtTrackinConstants.ANDROID_VERSION_KEY || pair.Key == DirtTrackinConstants.IOS_VERSION_KEY)
             {
-                if (pair.Key == (Application.platform == RuntimePlatform.IPhonePlayer ? "IOS_VERSION" : "ANDROID_VERSION"))
+                if (pair.Key == (Application.platform == RuntimePlatform.IPhonePlayer ? DirtTrackinConstants.IOS_VERSION_KEY : DirtTrackinConstants.ANDROID_VERSION_KEY))
                     CheckVersion(pair.Value);
             }
             else
@@ -338,7 +338,7 @@ public class PlayerDataManager : MonoBehaviour
 
         Dictionary<string, string> data = new Dictionary<string, string>();
         data.Add(careerStageData.SeriesId, careerStageDataToJson);
-        data.Add("CareerStatusDataKey", playerCareerStatusDataToJson);
+        data.Add(DirtTrackinConstants.CareerStatusDataKey, playerCareerStatusDataToJson);
 
         request.Data = data;
         PlayFabClientAPI.UpdateUserData(request, OnUpdateUserDataRequestSuccess, OnUpdateUserDataRequestFail);
@@ -350,7 +350,7 @@ public class PlayerDataManager : MonoBehaviour
 
         Dictionary<string, string> data = new Dictionary<string, string>();
         // Stored as the string "True", from bool.ToString().
-        data.Add("CompletedCareerModeKey", true.ToString());
+        data.Add(DirtTrackinConstants.CompletedCareerMode, true.ToString());
 
         request.Data = data;
         PlayFabClientAPI.UpdateUserData(request, OnUpdateUserDataRequestSuccess, OnUpdateUserDataRequestFail);

@@ -42,82 +42,82 @@ public static class RaceHelpers
     /// </summary>
     public static string BeautifyTrackName(string levelName)
     {
-        if (levelName.Equals("FloodplainsSpeedway"))
+        if (levelName.Equals(DirtTrackinConstants.FLOODPLAINS_SPEEDWAY))
         {
             return "FLOODPLAINS SPEEDWAY";
         }
 
-        if (levelName.Equals("LucasOilSpeedway"))
+        if (levelName.Equals(DirtTrackinConstants.LUCAS_OIL_TRACK))
         {
             return "LUCAS OIL SPEEDWAY";
         }
 
-        if (levelName.Equals("FairburySpeedway"))
+        if (levelName.Equals(DirtTrackinConstants.FAIRBURY_SPEEDWAY))
         {
             return "FAIRBURY AMERICAN LEGION SPEEDWAY";
         }
 
-        if (levelName.Equals("DirtTrackinMotorplex"))
+        if (levelName.Equals(DirtTrackinConstants.DIRT_TRACKIN_MOTORPLEX))
         {
             return "DIRT TRACKIN' MOTORPLEX";
         }
 
-        if (levelName.Equals("Brownstown"))
+        if (levelName.Equals(DirtTrackinConstants.BROWNSTOWN_SPEEDWAY))
         {
             return "BROWNSTOWN SPEEDWAY";
         }
 
-        if (levelName.Equals("KentuckyLakeSpeedway"))
+        if (levelName.Equals(DirtTrackinConstants.KENTUCKY_LAKE_SPEEDWAY))
         {
             return "KENTUCKY LAKE MOTOR SPEEDWAY";
         }
 
-        if (levelName.Equals("USARaceway"))
+        if (levelName.Equals(DirtTrackinConstants.USA_RACEWAY))
         {
             return "USA RACEWAY";
         }
 
-        if (levelName.Equals("AtomicSpeedway"))
+        if (levelName.Equals(DirtTrackinConstants.ATOMIC_SPEEDWAY))
         {
             return "Atomic Speedway";
         }
 
-        if (levelName.Equals("ElbowsUp"))
+        if (levelName.Equals(DirtTrackinConstants.ELBOWS_UP))
         {
             return "Elbows Up";
         }
 
-        if (levelName.Equals("Portsmouth"))
+        if (levelName.Equals(DirtTrackinConstants.PORTSMOUTH_RACEWAY))
         {
             return "Portsmouth Raceway";
         }
 
-		if (levelName.Equals("GatewayDirtNationals"))
+		if (levelName.Equals(DirtTrackinConstants.GATEWAY_DIRT_NATIONALS))
 		{
 			return "Gateway Dirt Nationals";
 		}
 
-		if (levelName.Equals("TheClip"))
+		if (levelName.Equals(DirtTrackinConstants.THE_CLIP))
 		{
 			return "The Clip";
 		}
 
-		if (levelName.Equals("SniperSpeedway"))
+		if (levelName.Equals(DirtTrackinConstants.SNIPER_SPEEDWAY))
 		{
 			return "Sniper Speedway";
 		}
 
-		if (levelName.Equals("CushionPushinRaceway"))
+		if (levelName.Equals(DirtTrackinConstants.CUSHION_PUSHIN_RACEWAY))
 		{
 			return "Cushin' Pushin Raceway";
 		}
 
-		if (levelName.Equals("SlideJobCity"))
+		if (levelName.Equals(DirtTrackinConstants.SLIDE_JOB_CITY))
 		{
 			return "Slide Job City";
 		}
 
-		if (levelName.Equals("DownUnderSpeedway"))
+		if (levelName.Equals(DirtTrackinConstants.DOWN_UNDER_SPEEDWAY))
 		{
 			return "Down Under Speedway";
 		}
@@ -355,15 +355,15 @@ public static class RaceHelpers
     /// </summary>
     public static bool IsPrivateRace(Hashtable customRoomProperties)
     {
-        return customRoomProperties.ContainsKey("TrackName") && customRoomProperties.ContainsKey("RoomPassword");
+        return customRoomProperties.ContainsKey(DirtTrackinConstants.TRACK_ID) && customRoomProperties.ContainsKey(DirtTrackinConstants.PASSWORD_KEY);
     }
 
     public static DirtTrackinConstants.RaceTrack GetRaceTrackNameFromCustomData(Hashtable customRoomProperties)
     {
-        if (customRoomProperties.ContainsKey("TrackName"))
+        if (customRoomProperties.ContainsKey(DirtTrackinConstants.TRACK_ID))
         {
             // The property is unboxed as int, so a value stored as any other type throws.
-            return (DirtTrackinConstants.RaceTrack)(int)customRoomProperties["TrackName"];
+            return (DirtTrackinConstants.RaceTrack)(int)customRoomProperties[DirtTrackinConstants.TRACK_ID];
         }
 
         UnityEngine.Debug.LogError("RaceHelpers.GetRaceTrackNameFromCustomData() - Missing data.");
@@ -372,9 +372,9 @@ public static class RaceHelpers
 
     public static DirtTrackinConstants.CarType GetCarTypeFromCustomData(Hashtable customRoomProperties)
     {
-        if (customRoomProperties.ContainsKey("CarCategory"))
+        if (customRoomProperties.ContainsKey(DirtTrackinConstants.CAR_CATEGORY))
         {
-            return (DirtTrackinConstants.CarType)(int)customRoomProperties["CarCategory"];
+            return (DirtTrackinConstants.CarType)(int)customRoomProperties[DirtTrackinConstants.CAR_CATEGORY];
         }
 
         UnityEngine.Debug.LogError("RaceHelpers.GetCarTypeFromCustomData() - Missing data.");
@@ -384,22 +384,22 @@ public static class RaceHelpers
 
     public static int GetNumberOfLapsFromCustomData(Hashtable customRoomProperties)
     {
-        if (customRoomProperties.ContainsKey("NumberOfLaps"))
+        if (customRoomProperties.ContainsKey(DirtTrackinConstants.NUMBER_OF_LAPS_KEY))
         {
-            return (int)customRoomProperties["NumberOfLaps"];
+            return (int)customRoomProperties[DirtTrackinConstants.NUMBER_OF_LAPS_KEY];
         }
 
         UnityEngine.Debug.LogError("RaceHelpers.GetNumberOfLapsFromCustomData() - Missing data.");
 
         // Falls back to 12 laps when the room does not carry a lap count.
-        return 12;
+        return DirtTrackinConstants.DEFAULT_NUMBER_OF_LAPS_MULTIPLAYER;
     }
 
     public static string GetTrackPinFromCustomData(Hashtable customRoomProperties)
     {
-        if (customRoomProperties.ContainsKey("RoomPassword"))
+        if (customRoomProperties.ContainsKey(DirtTrackinConstants.PASSWORD_KEY))
         {
-            return (string)customRoomProperties["RoomPassword"];
+            return (string)customRoomProperties[DirtTrackinConstants.PASSWORD_KEY];
         }
 
         UnityEngine.Debug.LogError("RaceHelpers.GetTrackPinFromCustomData() - Missing data.");
@@ -409,9 +409,9 @@ public static class RaceHelpers
 
     public static string GetFancyTracknameFromCustomData(Hashtable customRoomProperties)
     {
-        if (customRoomProperties.ContainsKey("TrackFriendlyName"))
+        if (customRoomProperties.ContainsKey(DirtTrackinConstants.TRACK_FRIENDLY_NAME_KEY))
         {
-            return (string)customRoomProperties["TrackFriendlyName"];
+            return (string)customRoomProperties[DirtTrackinConstants.TRACK_FRIENDLY_NAME_KEY];
         }
 
         UnityEngine.Debug.LogError("RaceHelpers.GetFancyTracknameFromCustomData() - Missing data.");

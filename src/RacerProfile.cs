@@ -198,9 +198,9 @@ public class RacerProfile
         LastLoggedInModeType = (DirtTrackinConstants.LastLoggedInMode)(PlayerPrefs.HasKey(string.Format("{0}_{1}", CAR_PROFILE_STRING, LAST_LOGGED_IN_MODE_STRING)) ? PlayerPrefs.GetInt(string.Format("{0}_{1}", CAR_PROFILE_STRING, LAST_LOGGED_IN_MODE_STRING)) : 0);
         LastControlsType = (DirtTrackinConstants.ControlsType)(PlayerPrefs.HasKey(string.Format("{0}_{1}", CAR_PROFILE_STRING, LAST_CONTROLS_USED_STRING)) ? PlayerPrefs.GetInt(string.Format("{0}_{1}", CAR_PROFILE_STRING, LAST_CONTROLS_USED_STRING)) : 0);
         // These settings are read under plain keys, without the CarProfile_ prefix.
-        int preferredVolumeChoice = PlayerPrefs.HasKey("PreferredVolumeChoice") ? PlayerPrefs.GetInt("PreferredVolumeChoice", 1) : 1;
-        int preferedLapCount = PlayerPrefs.HasKey("PreferredLapCount") ? PlayerPrefs.GetInt("PreferredLapCount", 5) : 5;
-        int preferedDifficultyLevel = PlayerPrefs.HasKey("PreferredAIDifficulty") ? PlayerPrefs.GetInt("PreferredAIDifficulty", 1) : 1;
+        int preferredVolumeChoice = PlayerPrefs.HasKey(DirtTrackinConstants.PREFERRED_VOLUME_CHOICE) ? PlayerPrefs.GetInt(DirtTrackinConstants.PREFERRED_VOLUME_CHOICE, 1) : 1;
+        int preferedLapCount = PlayerPrefs.HasKey(DirtTrackinConstants.PREFERRED_LAP_COUNT) ? PlayerPrefs.GetInt(DirtTrackinConstants.PREFERRED_LAP_COUNT, 5) : 5;
+        int preferedDifficultyLevel = PlayerPrefs.HasKey(DirtTrackinConstants.PREFERRED_AI_DIFFICULTY) ? PlayerPrefs.GetInt(DirtTrackinConstants.PREFERRED_AI_DIFFICULTY, 1) : 1;
 
         // Auto-login starts part way through loading, before the customisation values below are
         // read.
@@ -275,7 +275,7 @@ public class RacerProfile
         // Only the volume setting is saved here; the lap count and AI difficulty read in
         // LoadDataFromPrefs are not written by this method.
         int volumeChoiceInt = ApplicationManager.Instance.VolumeState ? 1 : 0;
-        PlayerPrefs.SetInt("PreferredVolumeChoice", volumeChoiceInt);
+        PlayerPrefs.SetInt(DirtTrackinConstants.PREFERRED_VOLUME_CHOICE, volumeChoiceInt);
         // Saves to disk now instead of waiting for the application to quit.
         PlayerPrefs.Save();
         Debug.Log(string.Format("RacerProfile.SaveDataInPrefs() - {0}", this));

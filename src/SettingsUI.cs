@@ -185,7 +185,7 @@ public class SettingsUI : MonoBehaviour
     public float GetTiltDirectionSensitivity()
     {
         // Two is the sensitivity used until the player has saved one.
-        float result = PlayerPrefs.GetFloat("TiltControlsSensitivity", 2.0f);
+        float result = PlayerPrefs.GetFloat(DirtTrackinConstants.PREFERRED_TILT_SENSITIVITY, 2.0f);
         TiltDirectionSensitivitySlider.value = result;
         TiltDirectionSensitivitySliderValueChanged(result);
 
@@ -194,7 +194,7 @@ public class SettingsUI : MonoBehaviour
 
     public float GetArrowDirectionSensitivity()
     {
-        float result = PlayerPrefs.GetFloat("ArrowKeysSensitivity", 2.0f);
+        float result = PlayerPrefs.GetFloat(DirtTrackinConstants.PREFERRED_ARROW_KEYS_SENSITIVITY, 2.0f);
         ArrowDirectionSensitivitySlider.value = result;
         ArrowDirectionSensitivitySliderValueChanged(result);
 
@@ -203,7 +203,7 @@ public class SettingsUI : MonoBehaviour
 
     public float GetSteeringDirectionSensitivity()
     {
-        float result = PlayerPrefs.GetFloat("SteeringControlsSensitivity", 2.0f);
+        float result = PlayerPrefs.GetFloat(DirtTrackinConstants.PREFERRED_STEERING_SENSITIVITY, 2.0f);
         SteeringDirectionSensitivitySlider.value = result;
         SteeringDirectionSensitivitySliderValueChanged(result);
 
@@ -222,7 +222,7 @@ public class SettingsUI : MonoBehaviour
 
     private void TiltDirectionSensitivitySliderValueChanged(float sensitivityValue)
     {
-        PlayerPrefs.SetFloat("TiltControlsSensitivity", sensitivityValue);
+        PlayerPrefs.SetFloat(DirtTrackinConstants.PREFERRED_TILT_SENSITIVITY, sensitivityValue);
         // "##.##" shows at most two decimals and no leading zero, so 0.5 reads ".5" and 0 reads
         // "".
         TiltDirectionSensitivitySliderText.text = sensitivityValue.ToString("##.##");
@@ -230,13 +230,13 @@ public class SettingsUI : MonoBehaviour
 
     private void ArrowDirectionSensitivitySliderValueChanged(float sensitivityValue)
     {
-        PlayerPrefs.SetFloat("ArrowKeysSensitivity", sensitivityValue);
+        PlayerPrefs.SetFloat(DirtTrackinConstants.PREFERRED_ARROW_KEYS_SENSITIVITY, sensitivityValue);
         ArrowDirectionSensitivitySliderText.text = sensitivityValue.ToString("##.##");
     }
 
     private void SteeringDirectionSensitivitySliderValueChanged(float sensitivityValue)
     {
-        PlayerPrefs.SetFloat("SteeringControlsSensitivity", sensitivityValue);
+        PlayerPrefs.SetFloat(DirtTrackinConstants.PREFERRED_STEERING_SENSITIVITY, sensitivityValue);
         SteeringDirectionSensitivitySliderText.text = sensitivityValue.ToString("##.##");
     }
 

@@ -55,11 +55,11 @@ public class TimerAnimation : MonoBehaviour
         this._elapsedTime += Time.deltaTime;
         // The countdown runs for four seconds; at or past four the text is cleared and animation
         // stops.
-        if(this._elapsedTime < 4.0f)
+        if(this._elapsedTime < DirtTrackinConstants.TIMER_TO_START_SINGLE_PLAYER_GAME)
         {
             // Ceiling maps elapsed time to the shown digit, e.g. 0.3s gives ceil(3.7) = 4 and 3.9s
             // gives ceil(0.1) = 1.
-            int wholeNumber = (int)System.Math.Ceiling(4.0f - this._elapsedTime);
+            int wholeNumber = (int)System.Math.Ceiling(DirtTrackinConstants.TIMER_TO_START_SINGLE_PLAYER_GAME - this._elapsedTime);
             if(wholeNumber > 0)
             {
                 this._timerText.text = string.Format("{0:0}", wholeNumber);

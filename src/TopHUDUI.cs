@@ -76,7 +76,7 @@ public class TopHUDUI : MonoBehaviour
         // menus only the room is left.
         if (BrireZo.DirtTrackin.Player.Instance != null)
         {
-            PhotonNetwork.LoadLevel("EmptyScene");
+            PhotonNetwork.LoadLevel(DirtTrackinConstants.EMPTY_SCENE);
         }
 
         PhotonNetworkManager.Instance.LeaveRoom();            
