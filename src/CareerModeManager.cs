@@ -361,8 +361,7 @@ public class CareerModeManager : MonoBehaviour
 	            {
 	                Debug.Log(string.Format("Found data for stage: {0}.", seriesKey));
 	
-	                CareerStageData tempData = new CareerStageData();
-	                tempData = CareerStageData.DeserializeFromJson(data[seriesKey].Value);
+	                CareerStageData tempData = CareerStageData.DeserializeFromJson(data[seriesKey].Value);
 	
 	                Debug.Log(string.Format("CareerStageData {0} - {1}", seriesKey, tempData.ToString()));
 	

@@ -139,7 +139,7 @@ public class CareerStageData
     /// </summary>
     public void UpdateResults(List<string> driverPositions)
     {
-        if ((object) DriverNameAndScore == null)
+        if (DriverNameAndScore == null)
         {
             DriverNameAndScore = new Dictionary<string, int>();
         }
@@ -175,7 +175,7 @@ public class CareerStageData
     {
         SeriesId = seriesId;
 
-        if ((object) DriverNameAndScore == null)
+        if (DriverNameAndScore == null)
         {
             DriverNameAndScore = new Dictionary<string, int>();
         }
@@ -202,7 +202,7 @@ public class CareerStageData
     /// </summary>
     public void ResetScoreData(List<string> driverPositions)
     {
-        if ((object) DriverNameAndScore == null)
+        if (DriverNameAndScore == null)
         {
             DriverNameAndScore = new Dictionary<string, int>();
         }
@@ -222,9 +222,7 @@ public class CareerStageData
 	/// <param name="careerStageData">Career stage data.</param>
 	public static string SerializeToJson(CareerStageData careerStageData)
 	{
-		string json = PlayFab.Json.JsonWrapper.SerializeObject(careerStageData, new PlayFabUnityTypesSerializationStrategy()).ToString();
-
-		return json;
+		return PlayFab.Json.JsonWrapper.SerializeObject(careerStageData, new PlayFabUnityTypesSerializationStrategy());
 	}
 	
     /// <summary>

@@ -108,7 +108,7 @@ public class EndOfRaceUI : MonoBehaviour
             float bestEverLapTime = 0f;
             if (PlayerDataManager.Instance.MyPlayerStatistics.ContainsKey(RaceHelpers.GetLeaderboardKey()))
             {
-                bestEverLapTime = (float) PlayerDataManager.Instance.MyPlayerStatistics[RaceHelpers.GetLeaderboardKey()];
+                bestEverLapTime = PlayerDataManager.Instance.MyPlayerStatistics[RaceHelpers.GetLeaderboardKey()];
             }
 
             if (bestEverLapTime > 0)

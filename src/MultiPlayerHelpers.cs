@@ -34,8 +34,7 @@ public class MultiPlayerHelpers : MonoBehaviour
         if (roomToJoin.CustomRoomProperties.ContainsKey(DirtTrackinConstants.NUMBER_OF_LAPS_KEY))
         {
             // The direct cast throws if the property is stored as any type other than a boxed int.
-            int number = (int)roomToJoin.CustomRoomProperties[DirtTrackinConstants.NUMBER_OF_LAPS_KEY];
-            return number;
+            return (int)roomToJoin.CustomRoomProperties[DirtTrackinConstants.NUMBER_OF_LAPS_KEY];
         }
 
         // Rooms without a lap count get 15 laps.

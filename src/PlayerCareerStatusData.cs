@@ -24,9 +24,7 @@ public class PlayerCareerStatusData
 	/// <param name="playerCareerStatusData">Status.</param>
 	public static string SerializeToJson(PlayerCareerStatusData playerCareerStatusData)
 	{
-		string json = PlayFab.Json.JsonWrapper.SerializeObject(playerCareerStatusData, new PlayFabUnityTypesSerializationStrategy()).ToString();
-
-		return json;
+		return PlayFab.Json.JsonWrapper.SerializeObject(playerCareerStatusData, new PlayFabUnityTypesSerializationStrategy());
 	}
 	
 	/// <summary>

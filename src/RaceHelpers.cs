@@ -345,9 +345,8 @@ public static class RaceHelpers
 
     public static string GetLeaderboardKey()
     {
-        var leaderboardKey = GetStatisticName(ApplicationManager.Instance.ChosenRaceTrack,
+        return GetStatisticName(ApplicationManager.Instance.ChosenRaceTrack,
             ApplicationManager.Instance.CurrentCarType);
-        return leaderboardKey;
     }
 
     /// <summary>

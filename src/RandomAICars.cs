@@ -182,8 +182,7 @@ public class RandomAICars : MonoBehaviour
         // get next index...
         currentIndex++;
         // get valid index...
-        int index = GetValidIndex(currentIndex);
-        return index;
+        return GetValidIndex(currentIndex);
     }
 
     public int GetPreviousIndex(int currentIndex)
@@ -191,8 +190,7 @@ public class RandomAICars : MonoBehaviour
         // get previous index...
         currentIndex--;
         // get valid index...
-        int index = GetValidIndex(currentIndex);
-        return index;
+        return GetValidIndex(currentIndex);
     }
 
     #endregion
