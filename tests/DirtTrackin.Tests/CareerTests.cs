@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static DirtTrackinConstants;
 
-/// <summary>Career (job 8): the standings screen, a career race, saving, the end of a series and restarting the career.</summary>
+/// <summary>Career: the standings screen, a career race, saving, the end of a series and restarting the career.</summary>
 public class CareerTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static DirtTrackinConstants;
 
-/// <summary>Garage (job 9): car types, the driver choice and the late model's customisation, all kept in the profile.</summary>
+/// <summary>Garage: car types, the driver choice and the late model's customisation, all kept in the profile.</summary>
 public class GarageTests
 {
     [Fact]

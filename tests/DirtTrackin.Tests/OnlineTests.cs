@@ -1,4 +1,4 @@
-// Online races (jobs 13-15) between the in-process game and the example host, and the room rules they rest on.
+// Online races between the in-process game and the example host, and the room rules they rest on.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// The naming, room-data and profile rules that the races and online jobs rest on.
+// The naming, room-data and profile rules that offline and online races rest on.
 using System;
 using System.Linq;
 using ExitGames.Client.Photon;

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static DirtTrackinConstants;
 
-/// <summary>Store (job 10): prices, unpaid purchases, the locked-track popup and bought tracks.</summary>
+/// <summary>Store: prices, unpaid purchases, the locked-track popup and bought tracks.</summary>
 public class StoreTests
 {
     private static readonly string[] Items =
